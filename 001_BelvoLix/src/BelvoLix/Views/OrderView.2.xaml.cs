@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using BelvoLix.Common;
+using BelvoLix.ViewModels;
+using BelvoLix.Services;
+using FFImageLoading.Forms;
+
+namespace BelvoLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+
+    public partial class OrderView : ContentPage
+    {
+    }
+}

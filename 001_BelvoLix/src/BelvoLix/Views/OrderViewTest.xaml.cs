@@ -1,0 +1,16 @@
+using BelvoLix.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelvoLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OrderViewTest : ContentPage
+    {
+        public OrderViewTest()
+        {
+            InitializeComponent();
+            this.BindingContext = new OrderViewModel();
+        }
+    }
+}

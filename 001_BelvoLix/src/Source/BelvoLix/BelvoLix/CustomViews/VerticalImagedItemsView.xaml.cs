@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelvoLix.CustomViews
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class VerticalImagedItemsView : ContentView
+    {
+        public VerticalImagedItemsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelvoLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OrderView : ContentPage
+    {
+    }
+}

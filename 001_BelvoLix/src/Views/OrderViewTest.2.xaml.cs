@@ -1,0 +1,12 @@
+using BelvoLix.Models;
+using Plugin.Badge;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelvoLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OrderViewTest : ContentPage
+    {
+    }
+}
