@@ -1,6 +1,4 @@
 using BelvoLix.Controls;
-using BelvoLix.Core.ViewModels;
-using BelvoLix.Selectors;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using BelvoLix.Models;
 using Plugin.Badge;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

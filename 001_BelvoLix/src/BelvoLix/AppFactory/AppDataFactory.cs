@@ -17,7 +17,7 @@ namespace BelvoLix.Infrastructure
 {
     public class AppDataFactory
     {
-        private const string AppDataUrl = "https://reseller.example";
+        private static readonly string AppDataUrl = Environment.GetEnvironmentVariable("BELVOLIX_SERVER_URL") ?? "https://reseller.example";
         private const string ContractNumber = "CONTRACT_NUMBER";
         private const string ContractPin = "CONTRACT_PIN";
 

@@ -1,11 +1,7 @@
 using Xamarin.Forms;
-using BelvoLix.Helpers;
 using BelvoLix.Infrastructure;
-using BelvoLix.Resources.CustomerShoppingCarts.Responses;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
-using static BelvoLix.Models.eAssistanceModel;
-using BelvoLix.Models;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using Xamarin.CommunityToolkit.Extensions;

@@ -6,13 +6,6 @@ namespace BelvoLix.Views
 {
     public partial class MenuPage : ContentPage
     {
-        public MenuPage()
-        {
-            InitializeComponent();
-
-            Shell.SetTabBarIsVisible(this, false);
-        }
-
         private void InitializeComponent()
         {
             @this = this;

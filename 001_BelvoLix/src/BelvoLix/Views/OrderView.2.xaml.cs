@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BelvoLix.Common;
 using BelvoLix.ViewModels;
 using BelvoLix.Services;
 using FFImageLoading.Forms;

@@ -1,4 +1,3 @@
-using BelvoLix.Models;
 using BelvoLix.Renderers;
 using BelvoLix.Services;
 using BelvoLix.ViewModels;

@@ -7,10 +7,5 @@ namespace BelvoLix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderViewTest : ContentPage
     {
-        public OrderViewTest()
-        {
-            InitializeComponent();
-            this.BindingContext = new OrderViewModel();
-        }
     }
 }

@@ -8,6 +8,7 @@ using BelvoLix.ViewModels;
 using BelvoLix.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using MenuItem = BelvoLix.Infrastructure.MenuItem;
 
 namespace BelvoLix.Services
 {

@@ -1,6 +1,4 @@
 using BelvoLix.Controls;
-using BelvoLix.Models;
-using BelvoLix.MvvmHelpers;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

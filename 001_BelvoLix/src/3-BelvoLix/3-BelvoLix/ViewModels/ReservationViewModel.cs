@@ -15,8 +15,8 @@ namespace BelvoLix.ViewModels
         {
             var model = new ReservationModel
             {
-                ContractNumber = "YOUR_STORE_ID",
-                ContractPIN = "YOUR_STORE_PIN",
+                ContractNumber = "CONTRACT_NUMBER",
+                ContractPIN = "CONTRACT_PIN",
                 Date = Date.ToString("dd.MM.yyyy") + " " + string.Format("{0:00}", Time.Hours) + " " + string.Format("{0:00}", Time.Minutes),
                 Email = Email,
                 FirstName = FirstName,

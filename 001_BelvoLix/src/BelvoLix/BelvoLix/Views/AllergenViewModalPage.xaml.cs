@@ -1,13 +1,8 @@
-using BelvoLix.Commands;
 using BelvoLix.Controls;
-using BelvoLix.DatabaseEntity;
 using BelvoLix.Renderers;
-using BelvoLix.Resx;
-using BelvoLix.Tools;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static BelvoLix.Tools.Settings;
 using FLAbstractions = FFImageLoading.Svg.Forms;
 
 namespace BelvoLix.Views

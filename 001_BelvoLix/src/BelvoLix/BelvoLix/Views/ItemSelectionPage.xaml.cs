@@ -89,12 +89,5 @@ namespace BelvoLix.Views
                 return grid;
             });
         }
-
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
     }
 }

@@ -1,6 +1,3 @@
-using BelvoLix.Effects;
-using BelvoLix.Helpers;
-using BelvoLix.Helpers.Globals;
 using System;
 using System.Net.Http;
 using System.Runtime.Versioning;

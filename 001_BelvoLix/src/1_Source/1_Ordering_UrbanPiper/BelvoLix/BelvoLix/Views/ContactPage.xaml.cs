@@ -1,6 +1,4 @@
-using BelvoLix.Helpers;
 using BelvoLix.ViewModels;
-using BelvoLix.Views.Builders;
 using Mapsui.Extensions;
 using Mapsui.Layers;
 using Mapsui.UI.Forms;
@@ -9,7 +7,7 @@ using Mapsui.Widgets;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using BelvoLix.Infrastructure;

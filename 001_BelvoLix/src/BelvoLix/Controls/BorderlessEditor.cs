@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace BelvoLix.Controls
+{
+    public class BorderlessEditor : Editor
+    {
+    }
+}

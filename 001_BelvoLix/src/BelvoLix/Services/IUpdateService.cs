@@ -1,0 +1,8 @@
+namespace BelvoLix.Services
+{
+    public interface IUpdateService
+    {
+        void ShowUpdatePage();
+        void HideUpdatePage();
+    }
+}

@@ -1,0 +1,6 @@
+namespace BelvoLix.Services
+{
+    public class MockDataStore
+    {
+    }
+}

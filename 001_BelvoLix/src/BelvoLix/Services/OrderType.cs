@@ -1,0 +1,9 @@
+namespace BelvoLix.Services
+{
+    public enum OrderType
+    {
+        NotSet,
+        Pickup,
+        Delivery
+    }
+}

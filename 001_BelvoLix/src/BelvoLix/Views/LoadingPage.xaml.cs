@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace BelvoLix.Views
+{
+    public partial class LoadingPage : ContentPage
+    {
+        public LoadingPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

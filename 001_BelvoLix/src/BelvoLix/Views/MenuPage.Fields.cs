@@ -1,0 +1,7 @@
+namespace BelvoLix.Views
+{
+    public partial class MenuPage
+    {
+        private MenuPage @this;
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace BelvoLix.Views
+{
+    public partial class NewUpdatePage : ContentPage
+    {
+        public NewUpdatePage()
+        {
+            InitializeComponent();
+            BindingContext = new NewUpdateViewModel();
+        }
+    }
+}

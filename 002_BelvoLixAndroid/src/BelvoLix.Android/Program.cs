@@ -1,0 +1,10 @@
+namespace BelvoLix.Droid
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            new MainActivity().Run();
+        }
+    }
+}
