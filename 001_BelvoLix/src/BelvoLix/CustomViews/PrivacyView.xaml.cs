@@ -16,7 +16,7 @@ namespace BelvoLix.CustomViews
 
         void OnAccept()
         {
-            Preferences.Set("Datenschutz", DateTime.Now.ToString("dd.MM.yyyy HH:mm"));
+            Preferences.Set("Datenschutz", true);
             AppDataFactory.PrivacySet = true;
         }
 
