@@ -66,6 +66,7 @@ namespace Xamarin.Forms.Platform.Android
         bool launched;
         bool started;
         string shown;
+        Element scrolledTo;
         Tee tee;
         TextWriter console;
 
@@ -73,6 +74,9 @@ namespace Xamarin.Forms.Platform.Android
         public TextWriter Output { get; set; } = Console.Out;
         public int IdleMilliseconds { get; set; } = 250;
         public int SettleSeconds { get; set; } = 10;
+
+        // An Android Dialog over the activity (platform services show pages there): drawn on top, without Forms navigation.
+        public static Page Dialog { get; set; }
 
         public FormsAppCompatActivity()
         {
@@ -370,6 +374,8 @@ namespace Xamarin.Forms.Platform.Android
                     case Entry en: en.Text = value; break;
                     case Editor ed: ed.Text = value; break;
                     case SearchBar sb: sb.Text = value; break;
+                    case DatePicker dp: dp.Date = DateTime.Parse(value, CultureInfo.GetCultureInfo("de-AT")); break;
+                    case TimePicker tp: tp.Time = TimeSpan.Parse(value, CultureInfo.InvariantCulture); break;
                     default: Print("? no such element"); break;
                 }
             });
@@ -505,7 +511,7 @@ namespace Xamarin.Forms.Platform.Android
         Page CurrentPage(out bool modal)
         {
             var main = Application.Current?.MainPage;
-            var top = main?.Navigation.ModalStack.LastOrDefault();
+            var top = Dialog ?? main?.Navigation.ModalStack.LastOrDefault();
             modal = top != null;
             return Leaf(top ?? main);
         }
@@ -563,6 +569,9 @@ namespace Xamarin.Forms.Platform.Android
                 case SwipeItem si: kind = "[swipe]"; own = si.Text; break;
                 case MenuItem m: kind = "[menu]"; own = m.Text; break;
                 case Image _: kind = "[image]"; break;
+                case DatePicker dp: kind = "[date]"; own = dp.Date.ToString(dp.Format, CultureInfo.GetCultureInfo("de-AT")); break;
+                case TimePicker tp: kind = "[time]"; own = DateTime.Today.Add(tp.Time).ToString(tp.Format, CultureInfo.InvariantCulture); break;
+                case Mapsui.UI.Forms.MapView map: kind = "[map]"; own = string.Join(", ", map.Pins.Select(p => FormattableString.Invariant($"pin {p.Label} {p.Position.Latitude},{p.Position.Longitude}"))); break;
             }
             line.Own = Flat(own);
             line.Tappable = Tappable(e);
@@ -582,10 +591,43 @@ namespace Xamarin.Forms.Platform.Android
             return ((kind ?? "") + " " + display).Trim() + (line.Tappable ? " (tap)" : "") + (e is VisualElement v && !v.IsEnabled ? " (disabled)" : "");
         }
 
+        static bool Holds(Element outer, Element inner)
+        {
+            for (; inner != null && inner != outer; inner = inner.Parent)
+            {
+            }
+            return inner != null;
+        }
+
+        // What a phone shows of a vertical ScrollView scrolled to an element: that element and what follows it.
+        static bool Shown(Element e, ScrollView scroll)
+        {
+            for (; e != null && e != scroll; e = e.Parent)
+            {
+                if (e is VisualElement v && !v.IsVisible)
+                {
+                    return false;
+                }
+            }
+            return e != null;
+        }
+
         void Walk(Element e, int depth, StringBuilder screen, List<Line> list)
         {
             foreach (var c in Children(e))
             {
+                if (scrolledTo != null && !Holds(c, scrolledTo))
+                {
+                    continue;
+                }
+                if (scrolledTo == c)
+                {
+                    scrolledTo = null;
+                }
+                if (c is ScrollView sv && sv.Orientation == ScrollOrientation.Vertical && Shown(sv.ScrolledTo, sv))
+                {
+                    scrolledTo = sv.ScrolledTo;
+                }
                 var line = new Line { Element = c };
                 var text = Describe(c, line);
                 if (text != null)
@@ -613,6 +655,7 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     screen.AppendLine("tabs: " + string.Join(" | ", shell.CurrentItem.Items.Select(s => s.Title + (s == shell.CurrentItem.CurrentItem ? "*" : ""))));
                 }
+                scrolledTo = null;
                 Walk(page, 0, screen, list);
             }
             lock (pending)

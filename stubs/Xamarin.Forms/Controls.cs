@@ -1138,8 +1138,8 @@ namespace Xamarin.Forms
 
         void OnSelectedIndexChanged()
         {
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
             UpdateSelectedItem(SelectedIndex);
+            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
         }
 
         void UpdateSelectedItem(int index)

@@ -443,6 +443,7 @@ namespace Xamarin.Forms
 
         public Task ScrollToAsync(double x, double y, bool animated)
         {
+            ScrolledTo = null;
             SetScrolledPosition(x, y);
             return Task.CompletedTask;
         }
@@ -459,9 +460,12 @@ namespace Xamarin.Forms
                 }
             }
             var o = Orientation;
+            ScrolledTo = element;
             SetScrolledPosition(o == ScrollOrientation.Horizontal || o == ScrollOrientation.Both ? x : ScrollX, o == ScrollOrientation.Horizontal ? ScrollY : y);
             return Task.CompletedTask;
         }
+
+        internal Element ScrolledTo { get; private set; }
 
         internal void SetScrolledPosition(double x, double y)
         {

@@ -367,7 +367,7 @@ namespace Xamarin.Forms
         internal virtual Page VisibleChild => null;
 
         internal override IEnumerable<Element> LogicalChildrenInternal
-            => ToolbarItems.Cast<Element>().Concat(new Element[] { Shell.GetTitleView(this), NavigationPage.GetTitleView(this) }.Where(e => e != null));
+            => ToolbarItems.Cast<Element>().Concat(new Element[] { Shell.GetNavBarIsVisible(this) ? Shell.GetTitleView(this) : null, NavigationPage.GetTitleView(this) }.Where(e => e != null));
 
         public event EventHandler Appearing;
         public event EventHandler Disappearing;

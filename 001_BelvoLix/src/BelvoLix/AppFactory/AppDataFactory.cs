@@ -18,8 +18,8 @@ namespace BelvoLix.Infrastructure
     public class AppDataFactory
     {
         private static readonly string AppDataUrl = Environment.GetEnvironmentVariable("BELVOLIX_SERVER_URL") ?? "https://reseller.example";
-        private const string ContractNumber = "CONTRACT_NUMBER";
-        private const string ContractPin = "CONTRACT_PIN";
+        internal const string ContractNumber = "CONTRACT_NUMBER";
+        internal const string ContractPin = "CONTRACT_PIN";
 
         private static MobileAppData _current, _cachedData;
 

@@ -6,5 +6,9 @@ namespace BelvoLix.CustomViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeCleanTemplateValdavel : Xamarin.Forms.ContentView
     {
+        public HomeCleanTemplateValdavel()
+        {
+            InitializeComponent();
+        }
     }
 }

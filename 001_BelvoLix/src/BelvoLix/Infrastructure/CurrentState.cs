@@ -21,7 +21,7 @@ namespace BelvoLix.Infrastructure
 
         public static Controls.Repeater PreloadedRepeater;
 
-        public static SavedOrder CurrentOrder = new SavedOrder();
+        public static SavedOrder CurrentOrder = LoadOrders().LastOrDefault() ?? new SavedOrder();
 
         public static Command OpenOrderStatusCommand = new Command(OnOpenOrderStatusCommand);
 

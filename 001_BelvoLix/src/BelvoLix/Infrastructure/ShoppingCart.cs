@@ -114,6 +114,43 @@ namespace BelvoLix.Infrastructure
         public string SelectedPaymentType { get => _selectedPaymentType; set => Set(ref _selectedPaymentType, value); }
         public string SelectedOffice { get => _selectedOffice; set => Set(ref _selectedOffice, value); }
 
+        private Command _placeOrderCommand;
+        public Command PlaceOrderCommand => _placeOrderCommand ?? (_placeOrderCommand = new Command(PlaceOrder));
+
+        public PushOrderModel ToPushOrderModel() => new PushOrderModel
+        {
+            ContractNumber = AppDataFactory.ContractNumber, ContractPIN = AppDataFactory.ContractPin, CreatedDate = DateTime.Now, Immediately = true,
+            IsDelivery = IsDelivery, ItemTotal = ItemTotal, DeliveryFee = DeliveryFee, GrandTotal = GrandTotal, PaymentMethod = SelectedPaymentType, FreeSelection = SelectedOffice,
+            FirstName = FirstName, LastName = LastName, FullName = FullName, Email = Email, Phone = Phone, CompanyName = CompanyName, Street = Street, StreetNumber = StreetNumber,
+            Stairs = Stairs, Floor = Floor, Door = Door, AddressNote = AddressNote, PostalCode = PostalCode, City = City, State = Region,
+            Items = Items.Select(x => new PushOrderItem
+            {
+                ProductId = x.Item.id, Quantity = x.Quantity, SinglePrice = x.Item.price, Name = x.Name, Info = x.Item.info, Note = x.Note, CategoryId = x.Item.catId,
+                Selections = x.SelectedItems.Select(s => new PushOrderSelection { Quantity = s.Quantity, Name = s.Name, IsSelected = true, SingleSelection = s.IsOption, ChoiceId = s.ChoiceItemId, Price = s.Price }).ToList()
+            }).ToList()
+        };
+
+        private async void PlaceOrder()
+        {
+            var model = ToPushOrderModel();
+            var ret = await AppDataFactory.PushOrder(model);
+            if (!ret.success)
+            {
+                await Shell.Current.DisplayAlert("Fehler", "Ihre Bestellung konnte leider nicht gesendet werden. Bitte versuchen Sie es erneut.", "OK");
+                return;
+            }
+            model.Id = ret.orderId;
+            CurrentState.Orders.Add(new SavedOrder { Order = model, OrderId = ret.orderId });
+            CurrentState.CurrentOrder.Status = null;
+            CurrentState.CurrentOrder.Order = model;
+            CurrentState.CurrentOrder.OrderId = ret.orderId;
+            CurrentState.SaveOrders();
+            Items.Clear();
+            Refresh();
+            await Shell.Current.Navigation.PopAsync();
+            await Shell.Current.Navigation.PushModalAsync(model.IsOnlinePayment() ? (Page)new PaymentWebViewModalPage("Bezahlung", model.PaymentMethod, ret.transactionUrl) : new OrderStatusPage(model, ret.orderId));
+        }
+
         public OrderViewModel OrderViewModel { get; set; }
 
         public void Refresh()

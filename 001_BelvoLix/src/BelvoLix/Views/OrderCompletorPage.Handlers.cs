@@ -7,7 +7,7 @@ namespace BelvoLix.Views
     {
         private async void EditAddress_Clicked(object sender, EventArgs e)
         {
-            await Shell.Current.Navigation.PushAsync(new AddressEditorPage());
+            await Shell.Current.Navigation.PushAsync(Infrastructure.CurrentState.Cart.IsDelivery ? (Page)new AddressEditorPage() : new PersonDataEditorPage());
         }
 
         private async void PaymentType_Clicked(object sender, EventArgs e)

@@ -208,6 +208,7 @@ namespace BelvoLix.Views
                     RepeaterItems.SetBinding(Repeater.ItemsSourceProperty, "Categories");
                     isVisibleNow = true;
                     viewModel.OnAppearing();
+                    GetLocationAsync();
                 }
             });
 

@@ -1,9 +1,11 @@
 using BelvoLix.Services;
 using BelvoLix.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 
 namespace BelvoLix.Droid.Services
 {
+    // Shown as a dialog over the activity (no Forms navigation), so the order page stays in view and sees the win.
     public class SpinService : ISpinService
     {
         private ContentPage page;
@@ -15,12 +17,13 @@ namespace BelvoLix.Droid.Services
 
         public void ShowSpinPage(string url)
         {
-            ModalPage.Show(page ?? (page = new SpinPage(url)));
+            FormsAppCompatActivity.Dialog = page ?? (page = new SpinPage(url));
         }
 
         public void HideSpinPage()
         {
-            ModalPage.Hide(page);
+            if (FormsAppCompatActivity.Dialog == page)
+                FormsAppCompatActivity.Dialog = null;
         }
     }
 }

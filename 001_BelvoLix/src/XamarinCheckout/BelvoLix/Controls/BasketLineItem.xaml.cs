@@ -217,6 +217,7 @@ namespace BelvoLix.Controls
             TouchEffect.SetHoveredScale(decreaseButton, 0.95);
             TouchEffect.SetPressedScale(decreaseButton, 0.95);
             decreaseButton.SetBinding(TouchEffect.CommandProperty, "DecreaseItemCommand");
+            decreaseButton.SetBinding(Button.TextProperty, new Binding("Quantity", converter: (IValueConverter)Resources["RemoveDeleteIconConverter"]));
             quantityButtons.Children.Add(decreaseButton);
 
             var increaseButton = new Button { BorderWidth = 1 };

@@ -37,7 +37,7 @@ namespace BelvoLix.Infrastructure
 			var rangesDisabled = new List<string>();
 
 			var dayindex = (int)date.DayOfWeek;
-			if (dayindex == 0) dayindex++;
+			if (dayindex == 0) dayindex = 7;
 			dayindex--;
 
 			var parts = Hours.Split('|');
@@ -176,7 +176,7 @@ namespace BelvoLix.Infrastructure
 			var rangesDisabled = new List<string>();
 
 			var dayindex = (int)date.DayOfWeek;
-			if (dayindex == 0) dayindex++;
+			if (dayindex == 0) dayindex = 7;
 			dayindex--;
 
 			var parts = Hours.Split('|');
