@@ -78,16 +78,12 @@ namespace BelvoLix.Tests
             Assert.True(On("2025-03-04 14:00", week));
             Assert.False(On("2025-03-04 11:00", week));
             Assert.True(On("2025-03-08 17:00", week));
+            Assert.True(On("2025-03-09 17:00", week));
+            Assert.False(On("2025-03-09 11:00", week));
             Assert.True(On("2025-03-08 11:00", "10:00-12:00|13:00-15:00"));
             Assert.False(On("2025-03-08 11:00", "10:00-12:00", days: ScheduleDates.WeekDays));
             Assert.False(On("2025-03-04 11:00", "10:00-12:00", days: ScheduleDates.None));
             Assert.True(On("2025-03-04 11:00", "10:00-12:00", days: ScheduleDates.Tuesday));
-        }
-
-        [Fact(Skip = "app bug (notes/requests/tests.md): on Sunday the per-day hours read Monday's part")]
-        public void SundayReadsTheSeventhPart()
-        {
-            Assert.True(On("2025-03-09 17:00", "10:00-12:00|10:00-12:00|10:00-12:00|10:00-12:00|10:00-12:00|10:00-12:00|16:00-18:00"));
         }
 
         [Fact]
