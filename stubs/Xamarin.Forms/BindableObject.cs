@@ -11,13 +11,10 @@ namespace Xamarin.Forms
     public sealed class BindableProperty
     {
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate void BindingPropertyChangedDelegate<in TPropertyType>(BindableObject bindable, TPropertyType oldValue, TPropertyType newValue);
         public delegate void BindingPropertyChangingDelegate(BindableObject bindable, object oldValue, object newValue);
         public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
         public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
-
-        public static readonly object UnsetValue = new object();
 
         BindableProperty(string propertyName, Type returnType, Type declaringType, object defaultValue, BindingMode defaultBindingMode, ValidateValueDelegate validateValue,
             BindingPropertyChangedDelegate propertyChanged, BindingPropertyChangingDelegate propertyChanging, CoerceValueDelegate coerceValue, CreateDefaultValueDelegate defaultValueCreator, bool isReadOnly)
@@ -69,11 +66,6 @@ namespace Xamarin.Forms
             ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
             CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
             => new BindablePropertyKey(new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator, true));
-
-        public static BindablePropertyKey CreateAttachedReadOnly(string propertyName, Type returnType, Type declaringType, object defaultValue, BindingMode defaultBindingMode = BindingMode.OneWayToSource,
-            ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => CreateReadOnly(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator);
 
         public override string ToString() => DeclaringType?.Name + "." + PropertyName;
 
@@ -326,12 +318,6 @@ namespace Xamarin.Forms
             return s == null ? property.DefaultValue : s.Value;
         }
 
-        public bool IsSet(BindableProperty targetProperty)
-        {
-            var s = GetSlot(targetProperty, false);
-            return s != null && s.IsSet;
-        }
-
         public void SetValue(BindableProperty property, object value)
         {
             if (property.IsReadOnly)
@@ -370,8 +356,6 @@ namespace Xamarin.Forms
             s.DynamicKey = null;
             SetValueCore(property, property.DefaultValueCreator != null ? property.DefaultValueCreator(this) : property.DefaultValue, false, false);
         }
-
-        public void ClearValue(BindablePropertyKey propertyKey) => ClearValue(propertyKey.BindableProperty);
 
         internal void SetValueFromBinding(BindableProperty property, object value) => SetValueCore(property, value, true, true);
 
@@ -534,8 +518,6 @@ namespace Xamarin.Forms
             }
         }
 
-        internal BindingBase GetBinding(BindableProperty property) => GetSlot(property, false)?.Binding?.BindingBase;
-
         internal Slot Snapshot(BindableProperty p)
         {
             var s = GetSlot(p, false);
@@ -579,15 +561,6 @@ namespace Xamarin.Forms
                 DynamicTargets.Add(new WeakReference<BindableObject>(this));
             }
             ResolveDynamic(property, s);
-        }
-
-        public void RemoveDynamicResource(BindableProperty property)
-        {
-            var s = GetSlot(property, false);
-            if (s != null)
-            {
-                s.DynamicKey = null;
-            }
         }
 
         void ResolveDynamic(BindableProperty p, Slot s)

@@ -48,7 +48,6 @@ namespace Xamarin.Forms
 
     public sealed class Binding : BindingBase
     {
-        public const string SelfPath = ".";
         public static readonly object DoNothing = new object();
         string _path;
 
@@ -75,7 +74,6 @@ namespace Xamarin.Forms
         public IValueConverter Converter { get; set; }
         public object ConverterParameter { get; set; }
         public object Source { get; set; }
-        public string UpdateSourceEventName { get; set; }
         internal string[] Parts { get; private set; } = new string[0];
 
         static string[] Parse(string path)
@@ -119,8 +117,6 @@ namespace Xamarin.Forms
         public RelativeBindingSourceMode Mode { get; }
         public Type AncestorType { get; }
         public int AncestorLevel { get; }
-        public static RelativeBindingSource Self { get; } = new RelativeBindingSource(RelativeBindingSourceMode.Self);
-        public static RelativeBindingSource TemplatedParent { get; } = new RelativeBindingSource(RelativeBindingSourceMode.TemplatedParent);
     }
 
     internal abstract class BindingExpressionBase
@@ -620,8 +616,6 @@ namespace Xamarin.Forms
         public bool CanExecute(object parameter) => _canExecute == null || _canExecute(parameter);
 
         public void Execute(object parameter) => _execute(parameter);
-
-        public void ChangeCanExecute() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public sealed class Command<T> : Command

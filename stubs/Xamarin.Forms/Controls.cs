@@ -13,20 +13,6 @@ using System.Windows.Input;
 
 namespace Xamarin.Forms
 {
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class XmlnsDefinitionAttribute : Attribute
-    {
-        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace)
-        {
-            XmlNamespace = xmlNamespace;
-            ClrNamespace = clrNamespace;
-        }
-
-        public string XmlNamespace { get; }
-        public string ClrNamespace { get; }
-        public string AssemblyName { get; set; }
-    }
-
     internal sealed class CommandState
     {
         readonly VisualElement _owner;
@@ -81,7 +67,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
         public static readonly BindableProperty TextDecorationsProperty = BindableProperty.Create(nameof(TextDecorations), typeof(TextDecorations), typeof(Label), TextDecorations.None);
         public static readonly BindableProperty LineHeightProperty = BindableProperty.Create(nameof(LineHeight), typeof(double), typeof(Label), -1d);
-        public static readonly BindableProperty TextTypeProperty = BindableProperty.Create(nameof(TextType), typeof(TextType), typeof(Label), TextType.Text);
         public static readonly BindableProperty TextTransformProperty = BindableProperty.Create(nameof(TextTransform), typeof(TextTransform), typeof(Label), TextTransform.Default);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Label), default(Thickness));
 
@@ -161,12 +146,6 @@ namespace Xamarin.Forms
         {
             get => (double)GetValue(LineHeightProperty);
             set => SetValue(LineHeightProperty, value);
-        }
-
-        public TextType TextType
-        {
-            get => (TextType)GetValue(TextTypeProperty);
-            set => SetValue(TextTypeProperty, value);
         }
 
         public TextTransform TextTransform
@@ -297,7 +276,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(Button), -1);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Button), default(Thickness));
         public static readonly BindableProperty TextTransformProperty = BindableProperty.Create(nameof(TextTransform), typeof(TextTransform), typeof(Button), TextTransform.Default);
-        public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(Button), LineBreakMode.NoWrap);
         public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(ImageSource), typeof(Button), null,
             propertyChanged: (b, o, n) => ImageSource.Inherit(b, n));
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(Button), null,
@@ -378,12 +356,6 @@ namespace Xamarin.Forms
             set => SetValue(TextTransformProperty, value);
         }
 
-        public LineBreakMode LineBreakMode
-        {
-            get => (LineBreakMode)GetValue(LineBreakModeProperty);
-            set => SetValue(LineBreakModeProperty, value);
-        }
-
         public ImageSource ImageSource
         {
             get => (ImageSource)GetValue(ImageSourceProperty);
@@ -405,8 +377,6 @@ namespace Xamarin.Forms
         protected override bool IsEnabledCore => Command?.CanExecute(CommandParameter) ?? true;
 
         public event EventHandler Clicked;
-        public event EventHandler Pressed;
-        public event EventHandler Released;
 
         protected override void OnBindingContextChanged()
         {
@@ -420,8 +390,6 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            Pressed?.Invoke(this, EventArgs.Empty);
-            Released?.Invoke(this, EventArgs.Empty);
             CommandState.Run(Command, CommandParameter);
             Clicked?.Invoke(this, EventArgs.Empty);
         }
@@ -436,7 +404,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create(nameof(BorderWidth), typeof(double), typeof(ImageButton), -1d);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(ImageButton), 0);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(ImageButton), default(Thickness));
-        public static readonly BindableProperty IsOpaqueProperty = BindableProperty.Create(nameof(IsOpaque), typeof(bool), typeof(ImageButton), false);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(ImageButton), null,
             propertyChanged: (b, o, n) => ((ImageButton)b)._command.Set((ICommand)n));
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(ImageButton), null,
@@ -485,12 +452,6 @@ namespace Xamarin.Forms
             set => SetValue(PaddingProperty, value);
         }
 
-        public bool IsOpaque
-        {
-            get => (bool)GetValue(IsOpaqueProperty);
-            set => SetValue(IsOpaqueProperty, value);
-        }
-
         public ICommand Command
         {
             get => (ICommand)GetValue(CommandProperty);
@@ -506,8 +467,6 @@ namespace Xamarin.Forms
         protected override bool IsEnabledCore => Command?.CanExecute(CommandParameter) ?? true;
 
         public event EventHandler Clicked;
-        public event EventHandler Pressed;
-        public event EventHandler Released;
 
         protected override void OnBindingContextChanged()
         {
@@ -521,8 +480,6 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            Pressed?.Invoke(this, EventArgs.Empty);
-            Released?.Invoke(this, EventArgs.Empty);
             CommandState.Run(Command, CommandParameter);
             Clicked?.Invoke(this, EventArgs.Empty);
         }
@@ -533,8 +490,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(Image), null,
             propertyChanged: (b, o, n) => ImageSource.Inherit(b, n));
         public static readonly BindableProperty AspectProperty = BindableProperty.Create(nameof(Aspect), typeof(Aspect), typeof(Image), Aspect.AspectFit);
-        public static readonly BindableProperty IsOpaqueProperty = BindableProperty.Create(nameof(IsOpaque), typeof(bool), typeof(Image), false);
-        public static readonly BindableProperty IsAnimationPlayingProperty = BindableProperty.Create(nameof(IsAnimationPlaying), typeof(bool), typeof(Image), false);
 
         public ImageSource Source
         {
@@ -548,20 +503,6 @@ namespace Xamarin.Forms
             set => SetValue(AspectProperty, value);
         }
 
-        public bool IsOpaque
-        {
-            get => (bool)GetValue(IsOpaqueProperty);
-            set => SetValue(IsOpaqueProperty, value);
-        }
-
-        public bool IsAnimationPlaying
-        {
-            get => (bool)GetValue(IsAnimationPlayingProperty);
-            set => SetValue(IsAnimationPlayingProperty, value);
-        }
-
-        public bool IsLoading => false;
-
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
@@ -571,28 +512,14 @@ namespace Xamarin.Forms
 
     public abstract class ImageSource : Element
     {
-        public virtual bool IsEmpty => false;
-
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
 
         public static ImageSource FromUri(Uri uri) => uri == null ? null : new UriImageSource { Uri = uri };
-
-        public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = t => Task.FromResult(stream()) };
-
-        public static ImageSource FromResource(string resource, Assembly sourceAssembly = null)
-        {
-            sourceAssembly = sourceAssembly ?? Assembly.GetCallingAssembly();
-            return FromStream(() => sourceAssembly.GetManifestResourceStream(resource));
-        }
-
-        public static ImageSource FromResource(string resource, Type resolvingType) => FromResource(resource, resolvingType.GetTypeInfo().Assembly);
 
         public static implicit operator ImageSource(string source)
             => source == null ? null : Uri.TryCreate(source, UriKind.Absolute, out var uri) && (uri.Scheme == "http" || uri.Scheme == "https") ? FromUri(uri) : FromFile(source);
 
         public static implicit operator ImageSource(Uri uri) => FromUri(uri);
-
-        public virtual Task<bool> Cancel() => Task.FromResult(false);
 
         internal static void Inherit(BindableObject owner, object source)
         {
@@ -613,8 +540,6 @@ namespace Xamarin.Forms
             set => SetValue(FileProperty, value);
         }
 
-        public override bool IsEmpty => string.IsNullOrEmpty(File);
-
         public static implicit operator FileImageSource(string file) => (FileImageSource)FromFile(file);
 
         public static implicit operator string(FileImageSource file) => file?.File;
@@ -632,23 +557,7 @@ namespace Xamarin.Forms
             set => SetValue(UriProperty, value);
         }
 
-        public bool CachingEnabled { get; set; } = true;
-        public TimeSpan CacheValidity { get; set; } = TimeSpan.FromDays(1);
-        public override bool IsEmpty => Uri == null;
         public override string ToString() => Uri?.ToString();
-    }
-
-    public class StreamImageSource : ImageSource
-    {
-        public static readonly BindableProperty StreamProperty = BindableProperty.Create(nameof(Stream), typeof(Func<CancellationToken, Task<Stream>>), typeof(StreamImageSource), null);
-
-        public virtual Func<CancellationToken, Task<Stream>> Stream
-        {
-            get => (Func<CancellationToken, Task<Stream>>)GetValue(StreamProperty);
-            set => SetValue(StreamProperty, value);
-        }
-
-        public override bool IsEmpty => Stream == null;
     }
 
     public class FontImageSource : ImageSource
@@ -682,7 +591,6 @@ namespace Xamarin.Forms
             set => SetValue(ColorProperty, value);
         }
 
-        public override bool IsEmpty => string.IsNullOrEmpty(Glyph);
         public override string ToString() => Glyph;
     }
 
@@ -691,17 +599,12 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((InputView)b).OnTextChanged((string)o, (string)n));
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputView), null);
-        public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor), typeof(Color), typeof(InputView), Color.Default);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(InputView), Color.Default);
         public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(InputView), null);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(InputView), 14d);
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(InputView), FontAttributes.None);
         public static readonly BindableProperty CharacterSpacingProperty = BindableProperty.Create(nameof(CharacterSpacing), typeof(double), typeof(InputView), 0d);
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView), Keyboard.Default);
-        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create(nameof(IsReadOnly), typeof(bool), typeof(InputView), false);
-        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create(nameof(MaxLength), typeof(int), typeof(InputView), int.MaxValue);
-        public static readonly BindableProperty IsSpellCheckEnabledProperty = BindableProperty.Create(nameof(IsSpellCheckEnabled), typeof(bool), typeof(InputView), true);
-        public static readonly BindableProperty TextTransformProperty = BindableProperty.Create(nameof(TextTransform), typeof(TextTransform), typeof(InputView), TextTransform.Default);
 
         internal InputView()
         {
@@ -717,12 +620,6 @@ namespace Xamarin.Forms
         {
             get => (string)GetValue(PlaceholderProperty);
             set => SetValue(PlaceholderProperty, value);
-        }
-
-        public Color PlaceholderColor
-        {
-            get => (Color)GetValue(PlaceholderColorProperty);
-            set => SetValue(PlaceholderColorProperty, value);
         }
 
         public Color TextColor
@@ -761,30 +658,6 @@ namespace Xamarin.Forms
             set => SetValue(KeyboardProperty, value);
         }
 
-        public bool IsReadOnly
-        {
-            get => (bool)GetValue(IsReadOnlyProperty);
-            set => SetValue(IsReadOnlyProperty, value);
-        }
-
-        public int MaxLength
-        {
-            get => (int)GetValue(MaxLengthProperty);
-            set => SetValue(MaxLengthProperty, value);
-        }
-
-        public bool IsSpellCheckEnabled
-        {
-            get => (bool)GetValue(IsSpellCheckEnabledProperty);
-            set => SetValue(IsSpellCheckEnabledProperty, value);
-        }
-
-        public TextTransform TextTransform
-        {
-            get => (TextTransform)GetValue(TextTransformProperty);
-            set => SetValue(TextTransformProperty, value);
-        }
-
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
         protected virtual void OnTextChanged(string oldValue, string newValue) => TextChanged?.Invoke(this, new TextChangedEventArgs(oldValue, newValue));
@@ -794,40 +667,8 @@ namespace Xamarin.Forms
     {
         public new static readonly BindableProperty TextProperty = InputView.TextProperty;
         public new static readonly BindableProperty PlaceholderProperty = InputView.PlaceholderProperty;
-        public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create(nameof(IsPassword), typeof(bool), typeof(Entry), false);
-        public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType), typeof(Entry), ReturnType.Default);
-        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand), typeof(Entry), null);
-        public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create(nameof(ReturnCommandParameter), typeof(object), typeof(Entry), null);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Center);
-        public static readonly BindableProperty ClearButtonVisibilityProperty = BindableProperty.Create(nameof(ClearButtonVisibility), typeof(ClearButtonVisibility), typeof(Entry), ClearButtonVisibility.Never);
-        public static readonly BindableProperty IsTextPredictionEnabledProperty = BindableProperty.Create(nameof(IsTextPredictionEnabled), typeof(bool), typeof(Entry), true);
-        public static readonly BindableProperty CursorPositionProperty = BindableProperty.Create(nameof(CursorPosition), typeof(int), typeof(Entry), 0);
-        public static readonly BindableProperty SelectionLengthProperty = BindableProperty.Create(nameof(SelectionLength), typeof(int), typeof(Entry), 0);
-
-        public bool IsPassword
-        {
-            get => (bool)GetValue(IsPasswordProperty);
-            set => SetValue(IsPasswordProperty, value);
-        }
-
-        public ReturnType ReturnType
-        {
-            get => (ReturnType)GetValue(ReturnTypeProperty);
-            set => SetValue(ReturnTypeProperty, value);
-        }
-
-        public ICommand ReturnCommand
-        {
-            get => (ICommand)GetValue(ReturnCommandProperty);
-            set => SetValue(ReturnCommandProperty, value);
-        }
-
-        public object ReturnCommandParameter
-        {
-            get => GetValue(ReturnCommandParameterProperty);
-            set => SetValue(ReturnCommandParameterProperty, value);
-        }
 
         public TextAlignment HorizontalTextAlignment
         {
@@ -840,66 +681,12 @@ namespace Xamarin.Forms
             get => (TextAlignment)GetValue(VerticalTextAlignmentProperty);
             set => SetValue(VerticalTextAlignmentProperty, value);
         }
-
-        public ClearButtonVisibility ClearButtonVisibility
-        {
-            get => (ClearButtonVisibility)GetValue(ClearButtonVisibilityProperty);
-            set => SetValue(ClearButtonVisibilityProperty, value);
-        }
-
-        public bool IsTextPredictionEnabled
-        {
-            get => (bool)GetValue(IsTextPredictionEnabledProperty);
-            set => SetValue(IsTextPredictionEnabledProperty, value);
-        }
-
-        public int CursorPosition
-        {
-            get => (int)GetValue(CursorPositionProperty);
-            set => SetValue(CursorPositionProperty, value);
-        }
-
-        public int SelectionLength
-        {
-            get => (int)GetValue(SelectionLengthProperty);
-            set => SetValue(SelectionLengthProperty, value);
-        }
-
-        public event EventHandler Completed;
-
-        internal void SendCompleted()
-        {
-            if (!IsEnabled)
-            {
-                return;
-            }
-            Completed?.Invoke(this, EventArgs.Empty);
-            CommandState.Run(ReturnCommand, ReturnCommandParameter);
-        }
     }
 
     public class Editor : InputView
     {
         public new static readonly BindableProperty TextProperty = InputView.TextProperty;
         public new static readonly BindableProperty PlaceholderProperty = InputView.PlaceholderProperty;
-        public static readonly BindableProperty AutoSizeProperty = BindableProperty.Create(nameof(AutoSize), typeof(EditorAutoSizeOption), typeof(Editor), EditorAutoSizeOption.Disabled);
-        public static readonly BindableProperty IsTextPredictionEnabledProperty = BindableProperty.Create(nameof(IsTextPredictionEnabled), typeof(bool), typeof(Editor), true);
-
-        public EditorAutoSizeOption AutoSize
-        {
-            get => (EditorAutoSizeOption)GetValue(AutoSizeProperty);
-            set => SetValue(AutoSizeProperty, value);
-        }
-
-        public bool IsTextPredictionEnabled
-        {
-            get => (bool)GetValue(IsTextPredictionEnabledProperty);
-            set => SetValue(IsTextPredictionEnabledProperty, value);
-        }
-
-        public event EventHandler Completed;
-
-        internal void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
     }
 
     public class SearchBar : InputView
@@ -907,8 +694,6 @@ namespace Xamarin.Forms
         public new static readonly BindableProperty TextProperty = InputView.TextProperty;
         public new static readonly BindableProperty PlaceholderProperty = InputView.PlaceholderProperty;
         public static readonly BindableProperty SearchCommandProperty = BindableProperty.Create(nameof(SearchCommand), typeof(ICommand), typeof(SearchBar), null);
-        public static readonly BindableProperty SearchCommandParameterProperty = BindableProperty.Create(nameof(SearchCommandParameter), typeof(object), typeof(SearchBar), null);
-        public static readonly BindableProperty CancelButtonColorProperty = BindableProperty.Create(nameof(CancelButtonColor), typeof(Color), typeof(SearchBar), Color.Default);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(SearchBar), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(SearchBar), TextAlignment.Center);
 
@@ -918,18 +703,6 @@ namespace Xamarin.Forms
             set => SetValue(SearchCommandProperty, value);
         }
 
-        public object SearchCommandParameter
-        {
-            get => GetValue(SearchCommandParameterProperty);
-            set => SetValue(SearchCommandParameterProperty, value);
-        }
-
-        public Color CancelButtonColor
-        {
-            get => (Color)GetValue(CancelButtonColorProperty);
-            set => SetValue(CancelButtonColorProperty, value);
-        }
-
         public TextAlignment HorizontalTextAlignment
         {
             get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty);
@@ -941,24 +714,11 @@ namespace Xamarin.Forms
             get => (TextAlignment)GetValue(VerticalTextAlignmentProperty);
             set => SetValue(VerticalTextAlignmentProperty, value);
         }
-
-        public event EventHandler SearchButtonPressed;
-
-        public void OnSearchButtonPressed()
-        {
-            if (!IsEnabled)
-            {
-                return;
-            }
-            CommandState.Run(SearchCommand, SearchCommandParameter);
-            SearchButtonPressed?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     public class Picker : View
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Picker), null);
-        public static readonly BindableProperty TitleColorProperty = BindableProperty.Create(nameof(TitleColor), typeof(Color), typeof(Picker), Color.Default);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Picker), Color.Default);
         public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(Picker), null);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Picker), 14d);
@@ -1031,12 +791,6 @@ namespace Xamarin.Forms
         {
             get => (string)GetValue(TitleProperty);
             set => SetValue(TitleProperty, value);
-        }
-
-        public Color TitleColor
-        {
-            get => (Color)GetValue(TitleColorProperty);
-            set => SetValue(TitleColorProperty, value);
         }
 
         public Color TextColor
@@ -1159,23 +913,10 @@ namespace Xamarin.Forms
         }
     }
 
-    public class DateChangedEventArgs : EventArgs
-    {
-        public DateChangedEventArgs(DateTime oldDate, DateTime newDate)
-        {
-            OldDate = oldDate;
-            NewDate = newDate;
-        }
-
-        public DateTime OldDate { get; }
-        public DateTime NewDate { get; }
-    }
-
     public class DatePicker : View
     {
         public static readonly BindableProperty DateProperty = BindableProperty.Create(nameof(Date), typeof(DateTime), typeof(DatePicker), default(DateTime), BindingMode.TwoWay,
-            coerceValue: (b, v) => Clamp((DatePicker)b, ((DateTime)v).Date), defaultValueCreator: b => DateTime.Today,
-            propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)));
+            coerceValue: (b, v) => Clamp((DatePicker)b, ((DateTime)v).Date), defaultValueCreator: b => DateTime.Today);
         public static readonly BindableProperty MinimumDateProperty = BindableProperty.Create(nameof(MinimumDate), typeof(DateTime), typeof(DatePicker), new DateTime(1900, 1, 1));
         public static readonly BindableProperty MaximumDateProperty = BindableProperty.Create(nameof(MaximumDate), typeof(DateTime), typeof(DatePicker), new DateTime(2100, 12, 31));
         public static readonly BindableProperty FormatProperty = BindableProperty.Create(nameof(Format), typeof(string), typeof(DatePicker), "d");
@@ -1225,8 +966,6 @@ namespace Xamarin.Forms
             set => SetValue(FontSizeProperty, value);
         }
 
-        public event EventHandler<DateChangedEventArgs> DateSelected;
-
         static DateTime Clamp(DatePicker p, DateTime d) => d < p.MinimumDate ? p.MinimumDate : d > p.MaximumDate ? p.MaximumDate : d;
     }
 
@@ -1271,36 +1010,18 @@ namespace Xamarin.Forms
 
     public class Switch : View
     {
-        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(Switch), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((Switch)b).Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
-        public static readonly BindableProperty OnColorProperty = BindableProperty.Create(nameof(OnColor), typeof(Color), typeof(Switch), Color.Default);
-        public static readonly BindableProperty ThumbColorProperty = BindableProperty.Create(nameof(ThumbColor), typeof(Color), typeof(Switch), Color.Default);
+        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(Switch), false, BindingMode.TwoWay);
 
         public bool IsToggled
         {
             get => (bool)GetValue(IsToggledProperty);
             set => SetValue(IsToggledProperty, value);
         }
-
-        public Color OnColor
-        {
-            get => (Color)GetValue(OnColorProperty);
-            set => SetValue(OnColorProperty, value);
-        }
-
-        public Color ThumbColor
-        {
-            get => (Color)GetValue(ThumbColorProperty);
-            set => SetValue(ThumbColorProperty, value);
-        }
-
-        public event EventHandler<ToggledEventArgs> Toggled;
     }
 
     public class CheckBox : View
     {
-        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CheckBox)b).CheckedChanged?.Invoke(b, new CheckedChangedEventArgs((bool)n)));
+        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay);
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(CheckBox), Color.Default);
 
         public bool IsChecked
@@ -1314,8 +1035,6 @@ namespace Xamarin.Forms
             get => (Color)GetValue(ColorProperty);
             set => SetValue(ColorProperty, value);
         }
-
-        public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
     }
 
     public class BoxView : View
@@ -1354,55 +1073,6 @@ namespace Xamarin.Forms
         }
     }
 
-    public enum WebNavigationEvent
-    {
-        Back = 1,
-        Forward = 2,
-        NewPage = 3,
-        Refresh = 4
-    }
-
-    public enum WebNavigationResult
-    {
-        Success = 1,
-        Cancel = 2,
-        Timeout = 3,
-        Failure = 4
-    }
-
-    public class WebNavigationEventArgs : EventArgs
-    {
-        protected WebNavigationEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url)
-        {
-            NavigationEvent = navigationEvent;
-            Source = source;
-            Url = url;
-        }
-
-        public WebNavigationEvent NavigationEvent { get; }
-        public WebViewSource Source { get; }
-        public string Url { get; }
-    }
-
-    public class WebNavigatingEventArgs : WebNavigationEventArgs
-    {
-        public WebNavigatingEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url) : base(navigationEvent, source, url)
-        {
-        }
-
-        public bool Cancel { get; set; }
-    }
-
-    public class WebNavigatedEventArgs : WebNavigationEventArgs
-    {
-        public WebNavigatedEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url, WebNavigationResult result) : base(navigationEvent, source, url)
-        {
-            Result = result;
-        }
-
-        public WebNavigationResult Result { get; }
-    }
-
     public abstract class WebViewSource : BindableObject
     {
         public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
@@ -1423,68 +1093,14 @@ namespace Xamarin.Forms
         public override string ToString() => Url;
     }
 
-    public class HtmlWebViewSource : WebViewSource
-    {
-        public static readonly BindableProperty HtmlProperty = BindableProperty.Create(nameof(Html), typeof(string), typeof(HtmlWebViewSource), null);
-        public static readonly BindableProperty BaseUrlProperty = BindableProperty.Create(nameof(BaseUrl), typeof(string), typeof(HtmlWebViewSource), null);
-
-        public string Html
-        {
-            get => (string)GetValue(HtmlProperty);
-            set => SetValue(HtmlProperty, value);
-        }
-
-        public string BaseUrl
-        {
-            get => (string)GetValue(BaseUrlProperty);
-            set => SetValue(BaseUrlProperty, value);
-        }
-    }
-
     public class WebView : View
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(WebViewSource), typeof(WebView), null);
-        readonly List<string> _history = new List<string>();
 
         public WebViewSource Source
         {
             get => (WebViewSource)GetValue(SourceProperty);
             set => SetValue(SourceProperty, value);
-        }
-
-        public bool CanGoBack => false;
-        public bool CanGoForward => false;
-
-        public event EventHandler<WebNavigatingEventArgs> Navigating;
-        public event EventHandler<WebNavigatedEventArgs> Navigated;
-
-        public void GoBack()
-        {
-        }
-
-        public void GoForward()
-        {
-        }
-
-        public void Reload()
-        {
-        }
-
-        public void Eval(string script)
-        {
-        }
-
-        public Task<string> EvaluateJavaScriptAsync(string script) => Task.FromResult<string>(null);
-
-        internal bool SendNavigating(string url)
-        {
-            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
-            Navigating?.Invoke(this, args);
-            if (!args.Cancel)
-            {
-                Navigated?.Invoke(this, new WebNavigatedEventArgs(WebNavigationEvent.NewPage, args.Source, url, WebNavigationResult.Success));
-            }
-            return !args.Cancel;
         }
     }
 
@@ -1494,7 +1110,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(MenuItem), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(MenuItem), null);
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(MenuItem), null);
-        public static readonly BindableProperty IsDestructiveProperty = BindableProperty.Create(nameof(IsDestructive), typeof(bool), typeof(MenuItem), false);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(MenuItem), true);
 
         public string Text
@@ -1519,12 +1134,6 @@ namespace Xamarin.Forms
         {
             get => (ImageSource)GetValue(IconImageSourceProperty);
             set => SetValue(IconImageSourceProperty, value);
-        }
-
-        public bool IsDestructive
-        {
-            get => (bool)GetValue(IsDestructiveProperty);
-            set => SetValue(IsDestructiveProperty, value);
         }
 
         public bool IsEnabled
@@ -1619,36 +1228,9 @@ namespace Xamarin.Forms
         }
     }
 
-    public class SwipeItemView : ContentView, ISwipeItem
-    {
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(SwipeItemView), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(SwipeItemView), null);
-
-        public ICommand Command
-        {
-            get => (ICommand)GetValue(CommandProperty);
-            set => SetValue(CommandProperty, value);
-        }
-
-        public object CommandParameter
-        {
-            get => GetValue(CommandParameterProperty);
-            set => SetValue(CommandParameterProperty, value);
-        }
-
-        public event EventHandler<EventArgs> Invoked;
-
-        public void OnInvoked()
-        {
-            CommandState.Run(Command, CommandParameter);
-            Invoked?.Invoke(this, EventArgs.Empty);
-        }
-    }
-
     public class SwipeItems : Element, IList<ISwipeItem>, INotifyCollectionChanged
     {
         public static readonly BindableProperty ModeProperty = BindableProperty.Create(nameof(Mode), typeof(SwipeMode), typeof(SwipeItems), SwipeMode.Reveal);
-        public static readonly BindableProperty SwipeBehaviorOnInvokedProperty = BindableProperty.Create(nameof(SwipeBehaviorOnInvoked), typeof(SwipeBehaviorOnInvoked), typeof(SwipeItems), SwipeBehaviorOnInvoked.Auto);
         readonly ObservedCollection<ISwipeItem> _items;
 
         public SwipeItems()
@@ -1669,12 +1251,6 @@ namespace Xamarin.Forms
         {
             get => (SwipeMode)GetValue(ModeProperty);
             set => SetValue(ModeProperty, value);
-        }
-
-        public SwipeBehaviorOnInvoked SwipeBehaviorOnInvoked
-        {
-            get => (SwipeBehaviorOnInvoked)GetValue(SwipeBehaviorOnInvokedProperty);
-            set => SetValue(SwipeBehaviorOnInvokedProperty, value);
         }
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
@@ -1702,7 +1278,6 @@ namespace Xamarin.Forms
 
     public class SwipeView : ContentView
     {
-        public static readonly BindableProperty ThresholdProperty = BindableProperty.Create(nameof(Threshold), typeof(double), typeof(SwipeView), 0d);
         public static readonly BindableProperty LeftItemsProperty = ItemsProperty(nameof(LeftItems));
         public static readonly BindableProperty RightItemsProperty = ItemsProperty(nameof(RightItems));
         public static readonly BindableProperty TopItemsProperty = ItemsProperty(nameof(TopItems));
@@ -1710,12 +1285,6 @@ namespace Xamarin.Forms
 
         static BindableProperty ItemsProperty(string name) => BindableProperty.Create(name, typeof(SwipeItems), typeof(SwipeView), null,
             propertyChanged: (b, o, n) => SetChild((Element)b, o, n), defaultValueCreator: b => new SwipeItems { Parent = (Element)b });
-
-        public double Threshold
-        {
-            get => (double)GetValue(ThresholdProperty);
-            set => SetValue(ThresholdProperty, value);
-        }
 
         public SwipeItems LeftItems
         {
@@ -1745,10 +1314,6 @@ namespace Xamarin.Forms
         {
         }
 
-        public void Close()
-        {
-        }
-
         internal override IEnumerable<Element> LogicalChildrenInternal
             => base.LogicalChildrenInternal.Concat(new[] { RightItems, LeftItems, TopItems, BottomItems }.Where(i => i != null).SelectMany(i => i.LogicalChildrenInternal));
     }
@@ -1763,7 +1328,6 @@ namespace Xamarin.Forms
 
     public abstract class Brush : Element
     {
-        public virtual bool IsEmpty => false;
         public static Brush Default => new SolidColorBrush(Color.Default);
         public static SolidColorBrush Transparent => new SolidColorBrush(Color.Transparent);
         public static SolidColorBrush White => new SolidColorBrush(Color.White);
@@ -1789,7 +1353,6 @@ namespace Xamarin.Forms
             set => SetValue(ColorProperty, value);
         }
 
-        public override bool IsEmpty => Color.IsDefault;
         public override bool Equals(object obj) => obj is SolidColorBrush b && b.Color == Color;
         public override int GetHashCode() => Color.GetHashCode();
         public override string ToString() => Color.ToString();
@@ -1838,8 +1401,6 @@ namespace Xamarin.Forms
             get => (GradientStopCollection)GetValue(GradientStopsProperty);
             set => SetValue(GradientStopsProperty, value);
         }
-
-        public override bool IsEmpty => GradientStops.Count == 0;
     }
 
     public class LinearGradientBrush : GradientBrush

@@ -22,16 +22,10 @@ namespace Xamarin.Forms
     {
         public const string iOS = "iOS";
         public const string Android = "Android";
-        public const string UWP = "UWP";
-        public const string macOS = "macOS";
-        public const string GTK = "GTK";
-        public const string Tizen = "Tizen";
-        public const string WPF = "WPF";
 
         public static IPlatformServices PlatformServices { get; set; }
         public static string RuntimePlatform { get; internal set; } = Android;
         public static TargetIdiom Idiom { get; internal set; } = TargetIdiom.Phone;
-        public static FlowDirection FlowDirection { get; internal set; } = FlowDirection.LeftToRight;
         internal static IReadOnlyList<string> Flags { get; private set; } = new string[0];
 
         public static bool IsInvokeRequired => PlatformServices != null && SynchronizationContext.Current == null && Thread.CurrentThread.IsThreadPoolThread;
@@ -60,44 +54,6 @@ namespace Xamarin.Forms
             }
         }
 
-        public static Task InvokeOnMainThreadAsync(Action action) => InvokeOnMainThreadAsync(() => { action(); return true; });
-
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func)
-        {
-            var tcs = new TaskCompletionSource<T>();
-            BeginInvokeOnMainThread(() =>
-            {
-                try
-                {
-                    tcs.SetResult(func());
-                }
-                catch (Exception e)
-                {
-                    tcs.SetException(e);
-                }
-            });
-            return tcs.Task;
-        }
-
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => InvokeOnMainThreadAsync<object>(async () => { await funcTask(); return null; });
-
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask)
-        {
-            var tcs = new TaskCompletionSource<T>();
-            BeginInvokeOnMainThread(async () =>
-            {
-                try
-                {
-                    tcs.SetResult(await funcTask());
-                }
-                catch (Exception e)
-                {
-                    tcs.SetException(e);
-                }
-            });
-            return tcs.Task;
-        }
-
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             if (PlatformServices != null)
@@ -115,8 +71,6 @@ namespace Xamarin.Forms
                 }
             }), null, interval, interval);
         }
-
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
 
         public static double GetNamedSize(NamedSize size, Type targetElementType) => GetNamedSize(size, targetElementType, false);
 
@@ -136,14 +90,11 @@ namespace Xamarin.Forms
                 default: return 14;
             }
         }
-
-        public static void OpenUri(Uri uri) => Console.WriteLine("[device] open uri " + uri);
     }
 
     public enum DependencyFetchTarget
     {
-        GlobalInstance,
-        NewInstance
+        GlobalInstance
     }
 
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
@@ -188,8 +139,6 @@ namespace Xamarin.Forms
                 return created;
             }
         }
-
-        public static T Resolve<T>(DependencyFetchTarget fallbackFetchTarget = DependencyFetchTarget.GlobalInstance) where T : class => Get<T>(fallbackFetchTarget);
 
         public static void Register<T>() where T : class => Register<T, T>();
 
@@ -246,21 +195,11 @@ namespace Xamarin.Forms
             _easingFunc = easingFunc ?? throw new ArgumentNullException(nameof(easingFunc));
         }
 
-        public double Ease(double v) => _easingFunc(v);
-
         public static implicit operator Easing(Func<double, double> func) => new Easing(func);
 
         public static readonly Easing Linear = new Easing(x => x);
-        public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI * 0.5f));
-        public static readonly Easing SinIn = new Easing(x => 1.0f - Math.Cos(x * Math.PI * 0.5f));
-        public static readonly Easing SinInOut = new Easing(x => -Math.Cos(Math.PI * x) / 2.0f + 0.5f);
         public static readonly Easing CubicIn = new Easing(x => x * x * x);
-        public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1.0f, 3.0f) + 1.0f);
         public static readonly Easing CubicInOut = new Easing(x => x < 0.5f ? Math.Pow(x * 2.0f, 3.0f) / 2.0f : (Math.Pow((x - 1) * 2.0f, 3.0f) + 2.0f) / 2.0f);
-        public static readonly Easing BounceOut = new Easing(x => x);
-        public static readonly Easing BounceIn = new Easing(x => x);
-        public static readonly Easing SpringIn = new Easing(x => x * x * (2.70158f * x - 1.70158f));
-        public static readonly Easing SpringOut = new Easing(x => (x - 1) * (x - 1) * (2.70158f * (x - 1) + 1.70158f) + 1);
     }
 
     public class Animation : IEnumerable<Animation>
@@ -290,14 +229,6 @@ namespace Xamarin.Forms
             return this;
         }
 
-        public Animation WithConcurrent(Animation animation, double beginAt = 0.0f, double finishAt = 1.0f)
-        {
-            Add(beginAt, finishAt, animation);
-            return this;
-        }
-
-        public Action<double> GetCallback() => v => Run();
-
         internal void Run()
         {
             _step?.Invoke(_end);
@@ -318,86 +249,13 @@ namespace Xamarin.Forms
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public static class AnimationExtensions
-    {
-        public static void Animate(this IAnimatable self, string name, Animation animation, uint rate = 16, uint length = 250, Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
-            => animation.Commit(self, name, rate, length, easing, finished, repeat);
-
-        public static void Animate(this IAnimatable self, string name, Action<double> callback, double start, double end, uint rate = 16, uint length = 250, Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
-            => new Animation(callback, start, end).Commit(self, name, rate, length, easing, finished, repeat);
-
-        public static void Animate(this IAnimatable self, string name, Action<double> callback, uint rate = 16, uint length = 250, Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
-            => self.Animate(name, callback, 0, 1, rate, length, easing, finished, repeat);
-
-        public static bool AbortAnimation(this IAnimatable self, string handle) => false;
-
-        public static bool AnimationIsRunning(this IAnimatable self, string handle) => false;
-    }
-
     public static class ViewExtensions
     {
         static Task<bool> Done() => Task.FromResult(false);
 
-        public static void CancelAnimations(this VisualElement view)
-        {
-        }
-
         public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null)
         {
             view.Opacity = opacity;
-            return Done();
-        }
-
-        public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null)
-        {
-            view.TranslationX = x;
-            view.TranslationY = y;
-            return Done();
-        }
-
-        public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250, Easing easing = null)
-        {
-            view.Scale = scale;
-            return Done();
-        }
-
-        public static Task<bool> RelScaleTo(this VisualElement view, double dscale, uint length = 250, Easing easing = null) => view.ScaleTo(view.Scale + dscale, length, easing);
-
-        public static Task<bool> ScaleXTo(this VisualElement view, double scale, uint length = 250, Easing easing = null)
-        {
-            view.ScaleX = scale;
-            return Done();
-        }
-
-        public static Task<bool> ScaleYTo(this VisualElement view, double scale, uint length = 250, Easing easing = null)
-        {
-            view.ScaleY = scale;
-            return Done();
-        }
-
-        public static Task<bool> RotateTo(this VisualElement view, double rotation, uint length = 250, Easing easing = null)
-        {
-            view.Rotation = rotation;
-            return Done();
-        }
-
-        public static Task<bool> RelRotateTo(this VisualElement view, double drotation, uint length = 250, Easing easing = null) => view.RotateTo(view.Rotation + drotation, length, easing);
-
-        public static Task<bool> RotateXTo(this VisualElement view, double rotation, uint length = 250, Easing easing = null)
-        {
-            view.RotationX = rotation;
-            return Done();
-        }
-
-        public static Task<bool> RotateYTo(this VisualElement view, double rotation, uint length = 250, Easing easing = null)
-        {
-            view.RotationY = rotation;
-            return Done();
-        }
-
-        public static Task<bool> LayoutTo(this VisualElement view, Rectangle bounds, uint length = 250, Easing easing = null)
-        {
-            view.Layout(bounds);
             return Done();
         }
     }

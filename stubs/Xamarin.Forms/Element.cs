@@ -69,24 +69,10 @@ namespace Xamarin.Forms
 
     public abstract class Element : BindableObject
     {
-        public static readonly BindableProperty AutomationIdProperty = BindableProperty.Create(nameof(AutomationId), typeof(string), typeof(Element), null);
-        public static readonly BindableProperty ClassIdProperty = BindableProperty.Create(nameof(ClassId), typeof(string), typeof(Element), null);
         internal readonly List<Element> ChildrenInternal = new List<Element>();
         Element _parent;
         string _styleId;
         IList<Effect> _effects;
-
-        public string AutomationId
-        {
-            get => (string)GetValue(AutomationIdProperty);
-            set => SetValue(AutomationIdProperty, value);
-        }
-
-        public string ClassId
-        {
-            get => (string)GetValue(ClassIdProperty);
-            set => SetValue(ClassIdProperty, value);
-        }
 
         public string StyleId
         {
@@ -97,8 +83,6 @@ namespace Xamarin.Forms
         public Guid Id { get; } = Guid.NewGuid();
 
         public IList<Effect> Effects => _effects ?? (_effects = new ObservedCollection<Effect>(e => e.Attach(this), e => e.Detach()));
-
-        public Element RealParent => _parent;
 
         public Element Parent
         {
@@ -115,7 +99,6 @@ namespace Xamarin.Forms
                 {
                     var index = old.ChildrenInternal.IndexOf(this);
                     old.ChildrenInternal.Remove(this);
-                    old.OnChildRemoved(this, index);
                 }
                 _parent = value;
                 if (value != null)
@@ -125,7 +108,6 @@ namespace Xamarin.Forms
                 }
                 ReapplyDynamicTree(this);
                 OnParentSet();
-                value?.OnChildAdded(this);
                 ParentChangedInternal?.Invoke(this, EventArgs.Empty);
                 OnPropertyChanged();
             }
@@ -144,18 +126,12 @@ namespace Xamarin.Forms
         }
 
         internal event EventHandler ParentChangedInternal;
-        public event EventHandler<ElementEventArgs> ChildAdded;
-        public event EventHandler<ElementEventArgs> ChildRemoved;
 
         internal virtual IEnumerable<Element> LogicalChildrenInternal => Enumerable.Empty<Element>();
 
         protected virtual void OnParentSet()
         {
         }
-
-        protected virtual void OnChildAdded(Element child) => ChildAdded?.Invoke(this, new ElementEventArgs(child));
-
-        protected virtual void OnChildRemoved(Element child, int oldLogicalIndex) => ChildRemoved?.Invoke(this, new ElementEventArgs(child));
 
         protected override void OnBindingContextChanged()
         {
@@ -173,8 +149,6 @@ namespace Xamarin.Forms
             }
             base.OnBindingContextChanged();
         }
-
-        public void SetValueFromRenderer(BindableProperty property, object value) => SetValueCore(property, value, true, false);
     }
 
     public class NavigableElement : Element
@@ -195,8 +169,6 @@ namespace Xamarin.Forms
             get => (Style)GetValue(StyleProperty);
             set => SetValue(StyleProperty, value);
         }
-
-        public IList<string> StyleClass { get; set; } = new List<string>();
     }
 
     public interface IAnimatable
@@ -217,19 +189,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((VisualElement)b).OnPropertyChanged(nameof(Width)));
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d,
             propertyChanged: (b, o, n) => ((VisualElement)b).OnPropertyChanged(nameof(Height)));
-        public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create(nameof(MinimumWidthRequest), typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create(nameof(MinimumHeightRequest), typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty ScaleXProperty = BindableProperty.Create(nameof(ScaleX), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty ScaleYProperty = BindableProperty.Create(nameof(ScaleY), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty RotationXProperty = BindableProperty.Create(nameof(RotationX), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty RotationYProperty = BindableProperty.Create(nameof(RotationY), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty AnchorXProperty = BindableProperty.Create(nameof(AnchorX), typeof(double), typeof(VisualElement), .5d);
-        public static readonly BindableProperty AnchorYProperty = BindableProperty.Create(nameof(AnchorY), typeof(double), typeof(VisualElement), .5d);
-        public static readonly BindableProperty FlowDirectionProperty = BindableProperty.Create(nameof(FlowDirection), typeof(FlowDirection), typeof(VisualElement), FlowDirection.MatchParent);
         static readonly BindablePropertyKey IsFocusedPropertyKey = BindableProperty.CreateReadOnly(nameof(IsFocused), typeof(bool), typeof(VisualElement), false);
         public static readonly BindableProperty IsFocusedProperty = IsFocusedPropertyKey.BindableProperty;
         static VisualElement _focused;
@@ -289,91 +248,12 @@ namespace Xamarin.Forms
             set => SetValue(HeightRequestProperty, value);
         }
 
-        public double MinimumWidthRequest
-        {
-            get => (double)GetValue(MinimumWidthRequestProperty);
-            set => SetValue(MinimumWidthRequestProperty, value);
-        }
-
-        public double MinimumHeightRequest
-        {
-            get => (double)GetValue(MinimumHeightRequestProperty);
-            set => SetValue(MinimumHeightRequestProperty, value);
-        }
-
-        public double TranslationX
-        {
-            get => (double)GetValue(TranslationXProperty);
-            set => SetValue(TranslationXProperty, value);
-        }
-
-        public double TranslationY
-        {
-            get => (double)GetValue(TranslationYProperty);
-            set => SetValue(TranslationYProperty, value);
-        }
-
-        public double Scale
-        {
-            get => (double)GetValue(ScaleProperty);
-            set => SetValue(ScaleProperty, value);
-        }
-
-        public double ScaleX
-        {
-            get => (double)GetValue(ScaleXProperty);
-            set => SetValue(ScaleXProperty, value);
-        }
-
-        public double ScaleY
-        {
-            get => (double)GetValue(ScaleYProperty);
-            set => SetValue(ScaleYProperty, value);
-        }
-
-        public double Rotation
-        {
-            get => (double)GetValue(RotationProperty);
-            set => SetValue(RotationProperty, value);
-        }
-
-        public double RotationX
-        {
-            get => (double)GetValue(RotationXProperty);
-            set => SetValue(RotationXProperty, value);
-        }
-
-        public double RotationY
-        {
-            get => (double)GetValue(RotationYProperty);
-            set => SetValue(RotationYProperty, value);
-        }
-
-        public double AnchorX
-        {
-            get => (double)GetValue(AnchorXProperty);
-            set => SetValue(AnchorXProperty, value);
-        }
-
-        public double AnchorY
-        {
-            get => (double)GetValue(AnchorYProperty);
-            set => SetValue(AnchorYProperty, value);
-        }
-
-        public FlowDirection FlowDirection
-        {
-            get => (FlowDirection)GetValue(FlowDirectionProperty);
-            set => SetValue(FlowDirectionProperty, value);
-        }
-
         public bool IsFocused => (bool)GetValue(IsFocusedProperty);
 
         public double Width => WidthRequest;
         public double Height => HeightRequest;
         public double X => Parent is StackLayout s && s.Orientation == StackOrientation.Horizontal ? Offset() : Parent is Grid ? Grid.GetColumn(this) * 100 : 0;
         public double Y => Parent is StackLayout s && s.Orientation == StackOrientation.Horizontal ? 0 : Parent is Grid ? Grid.GetRow(this) * 100 : Parent is Layout ? Offset() : 0;
-        public Rectangle Bounds => new Rectangle(X, Y, Width, Height);
 
         double Offset()
         {
@@ -505,7 +385,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TapGestureRecognizer), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TapGestureRecognizer), null);
-        public static readonly BindableProperty NumberOfTapsRequiredProperty = BindableProperty.Create(nameof(NumberOfTapsRequired), typeof(int), typeof(TapGestureRecognizer), 1);
 
         public ICommand Command
         {
@@ -517,12 +396,6 @@ namespace Xamarin.Forms
         {
             get => GetValue(CommandParameterProperty);
             set => SetValue(CommandParameterProperty, value);
-        }
-
-        public int NumberOfTapsRequired
-        {
-            get => (int)GetValue(NumberOfTapsRequiredProperty);
-            set => SetValue(NumberOfTapsRequiredProperty, value);
         }
 
         public event EventHandler Tapped;
@@ -546,9 +419,6 @@ namespace Xamarin.Forms
 
         public Element Element { get; internal set; }
         public bool IsAttached { get; private set; }
-        public string ResolveId { get; internal set; }
-
-        public static Effect Resolve(string name) => new RoutingEffect(name);
 
         internal void Attach(Element element)
         {
@@ -569,32 +439,6 @@ namespace Xamarin.Forms
         protected virtual void OnElementPropertyChanged(PropertyChangedEventArgs args)
         {
         }
-    }
-
-    public class RoutingEffect : Effect
-    {
-        protected internal RoutingEffect(string effectId)
-        {
-            ResolveId = effectId;
-        }
-
-        protected override void OnAttached()
-        {
-        }
-
-        protected override void OnDetached()
-        {
-        }
-    }
-
-    public class ElementEventArgs : EventArgs
-    {
-        public ElementEventArgs(Element element)
-        {
-            Element = element;
-        }
-
-        public Element Element { get; }
     }
 
     public class FocusEventArgs : EventArgs
@@ -654,70 +498,6 @@ namespace Xamarin.Forms
         public object SelectedItem { get; }
         public int SelectedItemIndex { get; }
     }
-
-    public class SelectionChangedEventArgs : EventArgs
-    {
-        public SelectionChangedEventArgs(IReadOnlyList<object> previousSelection, IReadOnlyList<object> currentSelection)
-        {
-            PreviousSelection = previousSelection;
-            CurrentSelection = currentSelection;
-        }
-
-        public IReadOnlyList<object> PreviousSelection { get; }
-        public IReadOnlyList<object> CurrentSelection { get; }
-    }
-
-    public class ToggledEventArgs : EventArgs
-    {
-        public ToggledEventArgs(bool value)
-        {
-            Value = value;
-        }
-
-        public bool Value { get; }
-    }
-
-    public class CheckedChangedEventArgs : EventArgs
-    {
-        public CheckedChangedEventArgs(bool value)
-        {
-            Value = value;
-        }
-
-        public bool Value { get; }
-    }
-
-    public class ValueChangedEventArgs : EventArgs
-    {
-        public ValueChangedEventArgs(double oldValue, double newValue)
-        {
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-
-        public double OldValue { get; }
-        public double NewValue { get; }
-    }
-
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(Page page)
-        {
-            Page = page;
-        }
-
-        public Page Page { get; }
-    }
-
-    public class AppThemeChangedEventArgs : EventArgs
-    {
-        public AppThemeChangedEventArgs(OSAppTheme appTheme)
-        {
-            RequestedTheme = appTheme;
-        }
-
-        public OSAppTheme RequestedTheme { get; }
-    }
 }
 
 namespace Xamarin.Forms.Internals
@@ -736,22 +516,5 @@ namespace Xamarin.Forms.Internals
         }
 
         public string Key { get; }
-    }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers;
-        public bool Conditional;
-
-        public PreserveAttribute()
-        {
-        }
-
-        public PreserveAttribute(bool allMembers, bool conditional)
-        {
-            AllMembers = allMembers;
-            Conditional = conditional;
-        }
     }
 }

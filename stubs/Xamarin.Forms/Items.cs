@@ -16,53 +16,27 @@ namespace Xamarin.Forms
 
     public abstract class ItemsLayout : BindableObject, IItemsLayout
     {
-        public static readonly BindableProperty SnapPointsAlignmentProperty = BindableProperty.Create(nameof(SnapPointsAlignment), typeof(SnapPointsAlignment), typeof(ItemsLayout), SnapPointsAlignment.Start);
-        public static readonly BindableProperty SnapPointsTypeProperty = BindableProperty.Create(nameof(SnapPointsType), typeof(SnapPointsType), typeof(ItemsLayout), SnapPointsType.None);
-
         protected ItemsLayout(ItemsLayoutOrientation orientation)
         {
             Orientation = orientation;
         }
 
         public ItemsLayoutOrientation Orientation { get; }
-
-        public SnapPointsAlignment SnapPointsAlignment
-        {
-            get => (SnapPointsAlignment)GetValue(SnapPointsAlignmentProperty);
-            set => SetValue(SnapPointsAlignmentProperty, value);
-        }
-
-        public SnapPointsType SnapPointsType
-        {
-            get => (SnapPointsType)GetValue(SnapPointsTypeProperty);
-            set => SetValue(SnapPointsTypeProperty, value);
-        }
     }
 
     public class LinearItemsLayout : ItemsLayout
     {
-        public static readonly BindableProperty ItemSpacingProperty = BindableProperty.Create(nameof(ItemSpacing), typeof(double), typeof(LinearItemsLayout), 0d);
         public static readonly IItemsLayout Vertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
         public static readonly IItemsLayout Horizontal = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-        public static readonly IItemsLayout CarouselVertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
-        public static readonly IItemsLayout CarouselDefault = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
 
         public LinearItemsLayout(ItemsLayoutOrientation orientation) : base(orientation)
         {
-        }
-
-        public double ItemSpacing
-        {
-            get => (double)GetValue(ItemSpacingProperty);
-            set => SetValue(ItemSpacingProperty, value);
         }
     }
 
     public class GridItemsLayout : ItemsLayout
     {
         public static readonly BindableProperty SpanProperty = BindableProperty.Create(nameof(Span), typeof(int), typeof(GridItemsLayout), 1);
-        public static readonly BindableProperty VerticalItemSpacingProperty = BindableProperty.Create(nameof(VerticalItemSpacing), typeof(double), typeof(GridItemsLayout), 0d);
-        public static readonly BindableProperty HorizontalItemSpacingProperty = BindableProperty.Create(nameof(HorizontalItemSpacing), typeof(double), typeof(GridItemsLayout), 0d);
 
         public GridItemsLayout(ItemsLayoutOrientation orientation) : base(orientation)
         {
@@ -78,18 +52,6 @@ namespace Xamarin.Forms
             get => (int)GetValue(SpanProperty);
             set => SetValue(SpanProperty, value);
         }
-
-        public double VerticalItemSpacing
-        {
-            get => (double)GetValue(VerticalItemSpacingProperty);
-            set => SetValue(VerticalItemSpacingProperty, value);
-        }
-
-        public double HorizontalItemSpacing
-        {
-            get => (double)GetValue(HorizontalItemSpacingProperty);
-            set => SetValue(HorizontalItemSpacingProperty, value);
-        }
     }
 
     public abstract class ItemsView : View
@@ -103,11 +65,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty EmptyViewTemplateProperty = BindableProperty.Create(nameof(EmptyViewTemplate), typeof(DataTemplate), typeof(ItemsView), null,
             propertyChanged: (b, o, n) => ((ItemsView)b).RebuildItems());
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ItemsView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ItemsView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty RemainingItemsThresholdProperty = BindableProperty.Create(nameof(RemainingItemsThreshold), typeof(int), typeof(ItemsView), -1);
-        public static readonly BindableProperty RemainingItemsThresholdReachedCommandProperty = BindableProperty.Create(nameof(RemainingItemsThresholdReachedCommand), typeof(ICommand), typeof(ItemsView), null);
-        public static readonly BindableProperty RemainingItemsThresholdReachedCommandParameterProperty = BindableProperty.Create(nameof(RemainingItemsThresholdReachedCommandParameter), typeof(object), typeof(ItemsView), null);
-        public static readonly BindableProperty ItemsUpdatingScrollModeProperty = BindableProperty.Create(nameof(ItemsUpdatingScrollMode), typeof(ItemsUpdatingScrollMode), typeof(ItemsView), ItemsUpdatingScrollMode.KeepItemsInView);
 
         readonly List<View> _itemViews = new List<View>();
         View _emptyView;
@@ -141,46 +98,6 @@ namespace Xamarin.Forms
             get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty);
             set => SetValue(HorizontalScrollBarVisibilityProperty, value);
         }
-
-        public ScrollBarVisibility VerticalScrollBarVisibility
-        {
-            get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty);
-            set => SetValue(VerticalScrollBarVisibilityProperty, value);
-        }
-
-        public int RemainingItemsThreshold
-        {
-            get => (int)GetValue(RemainingItemsThresholdProperty);
-            set => SetValue(RemainingItemsThresholdProperty, value);
-        }
-
-        public ICommand RemainingItemsThresholdReachedCommand
-        {
-            get => (ICommand)GetValue(RemainingItemsThresholdReachedCommandProperty);
-            set => SetValue(RemainingItemsThresholdReachedCommandProperty, value);
-        }
-
-        public object RemainingItemsThresholdReachedCommandParameter
-        {
-            get => GetValue(RemainingItemsThresholdReachedCommandParameterProperty);
-            set => SetValue(RemainingItemsThresholdReachedCommandParameterProperty, value);
-        }
-
-        public ItemsUpdatingScrollMode ItemsUpdatingScrollMode
-        {
-            get => (ItemsUpdatingScrollMode)GetValue(ItemsUpdatingScrollModeProperty);
-            set => SetValue(ItemsUpdatingScrollModeProperty, value);
-        }
-
-        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-        {
-        }
-
-        public void ScrollTo(object item, object group = null, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-        {
-        }
-
-        internal IReadOnlyList<View> ItemViews => _itemViews;
 
         internal override IEnumerable<Element> LogicalChildrenInternal => _itemViews.Count > 0 || _emptyView == null ? _itemViews : new Element[] { _emptyView };
 
@@ -267,7 +184,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FooterTemplateProperty = BindableProperty.Create(nameof(FooterTemplate), typeof(DataTemplate), typeof(StructuredItemsView), null,
             propertyChanged: (b, o, n) => ((StructuredItemsView)b).UpdateHeaderFooter());
         public static readonly BindableProperty ItemsLayoutProperty = BindableProperty.Create(nameof(ItemsLayout), typeof(IItemsLayout), typeof(StructuredItemsView), LinearItemsLayout.Vertical);
-        public static readonly BindableProperty ItemSizingStrategyProperty = BindableProperty.Create(nameof(ItemSizingStrategy), typeof(ItemSizingStrategy), typeof(StructuredItemsView), ItemSizingStrategy.MeasureAllItems);
 
         View _header, _footer;
 
@@ -299,12 +215,6 @@ namespace Xamarin.Forms
         {
             get => (IItemsLayout)GetValue(ItemsLayoutProperty);
             set => SetValue(ItemsLayoutProperty, value);
-        }
-
-        public ItemSizingStrategy ItemSizingStrategy
-        {
-            get => (ItemSizingStrategy)GetValue(ItemSizingStrategyProperty);
-            set => SetValue(ItemSizingStrategyProperty, value);
         }
 
         View Make(object value, DataTemplate template, View old)
@@ -383,55 +293,14 @@ namespace Xamarin.Forms
             set => SetValue(SelectionChangedCommandParameterProperty, value);
         }
 
-        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
-
-        internal void SelectItem(object item)
-        {
-            if (SelectionMode == SelectionMode.Single)
-            {
-                SetValueCore(SelectedItemProperty, item, true, false);
-            }
-            else if (SelectionMode == SelectionMode.Multiple)
-            {
-                var previous = SelectedItems.ToList();
-                if (!SelectedItems.Remove(item))
-                {
-                    SelectedItems.Add(item);
-                }
-                SelectionPropertyChanged(previous, SelectedItems.ToList());
-            }
-        }
-
         void SelectionPropertyChanged(IReadOnlyList<object> previous, IReadOnlyList<object> current)
         {
             CommandState.Run(SelectionChangedCommand, SelectionChangedCommandParameter);
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(previous, current));
         }
     }
 
     public class GroupableItemsView : SelectableItemsView
     {
-        public static readonly BindableProperty IsGroupedProperty = BindableProperty.Create(nameof(IsGrouped), typeof(bool), typeof(GroupableItemsView), false);
-        public static readonly BindableProperty GroupHeaderTemplateProperty = BindableProperty.Create(nameof(GroupHeaderTemplate), typeof(DataTemplate), typeof(GroupableItemsView), null);
-        public static readonly BindableProperty GroupFooterTemplateProperty = BindableProperty.Create(nameof(GroupFooterTemplate), typeof(DataTemplate), typeof(GroupableItemsView), null);
-
-        public bool IsGrouped
-        {
-            get => (bool)GetValue(IsGroupedProperty);
-            set => SetValue(IsGroupedProperty, value);
-        }
-
-        public DataTemplate GroupHeaderTemplate
-        {
-            get => (DataTemplate)GetValue(GroupHeaderTemplateProperty);
-            set => SetValue(GroupHeaderTemplateProperty, value);
-        }
-
-        public DataTemplate GroupFooterTemplate
-        {
-            get => (DataTemplate)GetValue(GroupFooterTemplateProperty);
-            set => SetValue(GroupFooterTemplateProperty, value);
-        }
     }
 
     public class CollectionView : GroupableItemsView
@@ -441,11 +310,6 @@ namespace Xamarin.Forms
     public class CarouselView : ItemsView
     {
         public static readonly BindableProperty LoopProperty = BindableProperty.Create(nameof(Loop), typeof(bool), typeof(CarouselView), true);
-        public static readonly BindableProperty IsSwipeEnabledProperty = BindableProperty.Create(nameof(IsSwipeEnabled), typeof(bool), typeof(CarouselView), true);
-        public static readonly BindableProperty IsScrollAnimatedProperty = BindableProperty.Create(nameof(IsScrollAnimated), typeof(bool), typeof(CarouselView), true);
-        public static readonly BindableProperty IsBounceEnabledProperty = BindableProperty.Create(nameof(IsBounceEnabled), typeof(bool), typeof(CarouselView), true);
-        public static readonly BindableProperty PeekAreaInsetsProperty = BindableProperty.Create(nameof(PeekAreaInsets), typeof(Thickness), typeof(CarouselView), default(Thickness));
-        public static readonly BindableProperty ItemsLayoutProperty = BindableProperty.Create(nameof(ItemsLayout), typeof(LinearItemsLayout), typeof(CarouselView), LinearItemsLayout.CarouselDefault);
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselView), 0, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CarouselView)b).OnPositionChanged((int)n));
         public static readonly BindableProperty CurrentItemProperty = BindableProperty.Create(nameof(CurrentItem), typeof(object), typeof(CarouselView), null, BindingMode.TwoWay,
@@ -455,36 +319,6 @@ namespace Xamarin.Forms
         {
             get => (bool)GetValue(LoopProperty);
             set => SetValue(LoopProperty, value);
-        }
-
-        public bool IsSwipeEnabled
-        {
-            get => (bool)GetValue(IsSwipeEnabledProperty);
-            set => SetValue(IsSwipeEnabledProperty, value);
-        }
-
-        public bool IsScrollAnimated
-        {
-            get => (bool)GetValue(IsScrollAnimatedProperty);
-            set => SetValue(IsScrollAnimatedProperty, value);
-        }
-
-        public bool IsBounceEnabled
-        {
-            get => (bool)GetValue(IsBounceEnabledProperty);
-            set => SetValue(IsBounceEnabledProperty, value);
-        }
-
-        public Thickness PeekAreaInsets
-        {
-            get => (Thickness)GetValue(PeekAreaInsetsProperty);
-            set => SetValue(PeekAreaInsetsProperty, value);
-        }
-
-        public LinearItemsLayout ItemsLayout
-        {
-            get => (LinearItemsLayout)GetValue(ItemsLayoutProperty);
-            set => SetValue(ItemsLayoutProperty, value);
         }
 
         public int Position

@@ -12,30 +12,12 @@ namespace Xamarin.Forms
     public abstract class Layout : View
     {
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Layout), default(Thickness));
-        public static readonly BindableProperty IsClippedToBoundsProperty = BindableProperty.Create(nameof(IsClippedToBounds), typeof(bool), typeof(Layout), false);
-        public static readonly BindableProperty CascadeInputTransparentProperty = BindableProperty.Create(nameof(CascadeInputTransparent), typeof(bool), typeof(Layout), true);
 
         public Thickness Padding
         {
             get => (Thickness)GetValue(PaddingProperty);
             set => SetValue(PaddingProperty, value);
         }
-
-        public bool IsClippedToBounds
-        {
-            get => (bool)GetValue(IsClippedToBoundsProperty);
-            set => SetValue(IsClippedToBoundsProperty, value);
-        }
-
-        public bool CascadeInputTransparent
-        {
-            get => (bool)GetValue(CascadeInputTransparentProperty);
-            set => SetValue(CascadeInputTransparentProperty, value);
-        }
-
-        public event EventHandler LayoutChanged;
-
-        public void ForceLayout() => LayoutChanged?.Invoke(this, EventArgs.Empty);
     }
 
     [ContentProperty("Children")]
@@ -271,22 +253,9 @@ namespace Xamarin.Forms
 
     public class FlexLayout : Layout<View>
     {
-        public static readonly BindableProperty DirectionProperty = BindableProperty.Create(nameof(Direction), typeof(FlexDirection), typeof(FlexLayout), FlexDirection.Row);
         public static readonly BindableProperty WrapProperty = BindableProperty.Create(nameof(Wrap), typeof(FlexWrap), typeof(FlexLayout), FlexWrap.NoWrap);
-        public static readonly BindableProperty JustifyContentProperty = BindableProperty.Create(nameof(JustifyContent), typeof(FlexJustify), typeof(FlexLayout), FlexJustify.Start);
-        public static readonly BindableProperty AlignItemsProperty = BindableProperty.Create(nameof(AlignItems), typeof(FlexAlignItems), typeof(FlexLayout), FlexAlignItems.Stretch);
-        public static readonly BindableProperty AlignContentProperty = BindableProperty.Create(nameof(AlignContent), typeof(FlexAlignContent), typeof(FlexLayout), FlexAlignContent.Stretch);
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(FlexPosition), typeof(FlexLayout), FlexPosition.Relative);
         public static readonly BindableProperty OrderProperty = BindableProperty.CreateAttached("Order", typeof(int), typeof(FlexLayout), 0);
-        public static readonly BindableProperty GrowProperty = BindableProperty.CreateAttached("Grow", typeof(float), typeof(FlexLayout), 0f);
-        public static readonly BindableProperty ShrinkProperty = BindableProperty.CreateAttached("Shrink", typeof(float), typeof(FlexLayout), 1f);
-        public static readonly BindableProperty AlignSelfProperty = BindableProperty.CreateAttached("AlignSelf", typeof(FlexAlignSelf), typeof(FlexLayout), FlexAlignSelf.Auto);
-
-        public FlexDirection Direction
-        {
-            get => (FlexDirection)GetValue(DirectionProperty);
-            set => SetValue(DirectionProperty, value);
-        }
 
         public FlexWrap Wrap
         {
@@ -294,38 +263,11 @@ namespace Xamarin.Forms
             set => SetValue(WrapProperty, value);
         }
 
-        public FlexJustify JustifyContent
-        {
-            get => (FlexJustify)GetValue(JustifyContentProperty);
-            set => SetValue(JustifyContentProperty, value);
-        }
-
-        public FlexAlignItems AlignItems
-        {
-            get => (FlexAlignItems)GetValue(AlignItemsProperty);
-            set => SetValue(AlignItemsProperty, value);
-        }
-
-        public FlexAlignContent AlignContent
-        {
-            get => (FlexAlignContent)GetValue(AlignContentProperty);
-            set => SetValue(AlignContentProperty, value);
-        }
-
         public FlexPosition Position
         {
             get => (FlexPosition)GetValue(PositionProperty);
             set => SetValue(PositionProperty, value);
         }
-
-        public static int GetOrder(BindableObject bindable) => (int)bindable.GetValue(OrderProperty);
-        public static void SetOrder(BindableObject bindable, int value) => bindable.SetValue(OrderProperty, value);
-        public static float GetGrow(BindableObject bindable) => (float)bindable.GetValue(GrowProperty);
-        public static void SetGrow(BindableObject bindable, float value) => bindable.SetValue(GrowProperty, value);
-        public static float GetShrink(BindableObject bindable) => (float)bindable.GetValue(ShrinkProperty);
-        public static void SetShrink(BindableObject bindable, float value) => bindable.SetValue(ShrinkProperty, value);
-        public static FlexAlignSelf GetAlignSelf(BindableObject bindable) => (FlexAlignSelf)bindable.GetValue(AlignSelfProperty);
-        public static void SetAlignSelf(BindableObject bindable, FlexAlignSelf value) => bindable.SetValue(AlignSelfProperty, value);
     }
 
     public class AbsoluteLayout : Layout<View>
@@ -333,11 +275,6 @@ namespace Xamarin.Forms
         public const double AutoSize = -1;
         public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.CreateAttached("LayoutBounds", typeof(Rectangle), typeof(AbsoluteLayout), new Rectangle(0, 0, AutoSize, AutoSize));
         public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.CreateAttached("LayoutFlags", typeof(AbsoluteLayoutFlags), typeof(AbsoluteLayout), AbsoluteLayoutFlags.None);
-
-        public static Rectangle GetLayoutBounds(BindableObject bindable) => (Rectangle)bindable.GetValue(LayoutBoundsProperty);
-        public static void SetLayoutBounds(BindableObject bindable, Rectangle bounds) => bindable.SetValue(LayoutBoundsProperty, bounds);
-        public static AbsoluteLayoutFlags GetLayoutFlags(BindableObject bindable) => (AbsoluteLayoutFlags)bindable.GetValue(LayoutFlagsProperty);
-        public static void SetLayoutFlags(BindableObject bindable, AbsoluteLayoutFlags flags) => bindable.SetValue(LayoutFlagsProperty, flags);
     }
 
     public class TemplatedView : Layout
@@ -406,8 +343,6 @@ namespace Xamarin.Forms
         static readonly BindablePropertyKey ScrollYPropertyKey = BindableProperty.CreateReadOnly(nameof(ScrollY), typeof(double), typeof(ScrollView), 0d);
         public static readonly BindableProperty ScrollXProperty = ScrollXPropertyKey.BindableProperty;
         public static readonly BindableProperty ScrollYProperty = ScrollYPropertyKey.BindableProperty;
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
 
         public View Content
         {
@@ -423,30 +358,10 @@ namespace Xamarin.Forms
 
         public double ScrollX => (double)GetValue(ScrollXProperty);
         public double ScrollY => (double)GetValue(ScrollYProperty);
-        public Size ContentSize => new Size(Content?.Width ?? 0, Content?.Height ?? 0);
-
-        public ScrollBarVisibility HorizontalScrollBarVisibility
-        {
-            get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty);
-            set => SetValue(HorizontalScrollBarVisibilityProperty, value);
-        }
-
-        public ScrollBarVisibility VerticalScrollBarVisibility
-        {
-            get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty);
-            set => SetValue(VerticalScrollBarVisibilityProperty, value);
-        }
 
         internal override IEnumerable<Element> LogicalChildrenInternal => Content == null ? Enumerable.Empty<Element>() : new Element[] { Content };
 
         public event EventHandler<ScrolledEventArgs> Scrolled;
-
-        public Task ScrollToAsync(double x, double y, bool animated)
-        {
-            ScrolledTo = null;
-            SetScrolledPosition(x, y);
-            return Task.CompletedTask;
-        }
 
         public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated)
         {
@@ -490,11 +405,8 @@ namespace Xamarin.Forms
         public static DataTemplate GetItemTemplate(BindableObject b) => (DataTemplate)b.GetValue(ItemTemplateProperty);
         public static void SetItemTemplate(BindableObject b, DataTemplate value) => b.SetValue(ItemTemplateProperty, value);
         public static DataTemplateSelector GetItemTemplateSelector(BindableObject b) => (DataTemplateSelector)b.GetValue(ItemTemplateSelectorProperty);
-        public static void SetItemTemplateSelector(BindableObject b, DataTemplateSelector value) => b.SetValue(ItemTemplateSelectorProperty, value);
         public static object GetEmptyView(BindableObject b) => b.GetValue(EmptyViewProperty);
-        public static void SetEmptyView(BindableObject b, object value) => b.SetValue(EmptyViewProperty, value);
         public static DataTemplate GetEmptyViewTemplate(BindableObject b) => (DataTemplate)b.GetValue(EmptyViewTemplateProperty);
-        public static void SetEmptyViewTemplate(BindableObject b, DataTemplate value) => b.SetValue(EmptyViewTemplateProperty, value);
 
         static void SourceChanged(BindableObject b, IEnumerable oldValue, IEnumerable newValue)
         {

@@ -102,7 +102,6 @@ namespace Xamarin.Forms
             }
             var page = stack[stack.Count - 1];
             Application.ChangeVisible(() => stack.RemoveAt(stack.Count - 1));
-            (host as NavigationPage)?.SendPopped(page);
             return Task.FromResult(page);
         }
 
@@ -125,7 +124,6 @@ namespace Xamarin.Forms
                 page.Parent = host.Host;
                 host.Stack.Add(page);
             });
-            (host as NavigationPage)?.SendPushed(page);
             return Task.CompletedTask;
         }
 
@@ -234,18 +232,11 @@ namespace Xamarin.Forms
                 {
                     AppThemeBinding.RefreshAll();
                     OnPropertyChanged(nameof(RequestedTheme));
-                    RequestedThemeChanged?.Invoke(this, new AppThemeChangedEventArgs(RequestedTheme));
                 }
             }
         }
 
         public OSAppTheme RequestedTheme => _userAppTheme != OSAppTheme.Unspecified ? _userAppTheme : PlatformTheme;
-
-        public event EventHandler<AppThemeChangedEventArgs> RequestedThemeChanged;
-
-        public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
-
-        public Task SavePropertiesAsync() => Task.CompletedTask;
 
         public IPlatformElementConfiguration<T, Application> On<T>() where T : IConfigPlatform => new PlatformElementConfiguration<T, Application>(this);
 
@@ -262,12 +253,6 @@ namespace Xamarin.Forms
         protected virtual void OnResume()
         {
         }
-
-        internal void SendStart() => OnStart();
-
-        internal void SendSleep() => OnSleep();
-
-        internal void SendResume() => OnResume();
 
         internal static List<Page> VisibleChain()
         {
@@ -316,9 +301,6 @@ namespace Xamarin.Forms
     public class Page : VisualElement, IElementConfiguration<Page>
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create(nameof(BackgroundImageSource), typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page), false);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
 
         internal static event Action<Page, AlertArguments> AlertRequested;
@@ -336,24 +318,6 @@ namespace Xamarin.Forms
             set => SetValue(TitleProperty, value);
         }
 
-        public ImageSource IconImageSource
-        {
-            get => (ImageSource)GetValue(IconImageSourceProperty);
-            set => SetValue(IconImageSourceProperty, value);
-        }
-
-        public ImageSource BackgroundImageSource
-        {
-            get => (ImageSource)GetValue(BackgroundImageSourceProperty);
-            set => SetValue(BackgroundImageSourceProperty, value);
-        }
-
-        public bool IsBusy
-        {
-            get => (bool)GetValue(IsBusyProperty);
-            set => SetValue(IsBusyProperty, value);
-        }
-
         public Thickness Padding
         {
             get => (Thickness)GetValue(PaddingProperty);
@@ -362,16 +326,10 @@ namespace Xamarin.Forms
 
         public IList<ToolbarItem> ToolbarItems { get; }
 
-        internal bool HasAppeared => _hasAppeared;
-
         internal virtual Page VisibleChild => null;
 
         internal override IEnumerable<Element> LogicalChildrenInternal
             => ToolbarItems.Cast<Element>().Concat(new Element[] { Shell.GetNavBarIsVisible(this) ? Shell.GetTitleView(this) : null, NavigationPage.GetTitleView(this) }.Where(e => e != null));
-
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
-        public event EventHandler LayoutChanged;
 
         protected virtual void OnAppearing()
         {
@@ -385,8 +343,6 @@ namespace Xamarin.Forms
 
         public bool SendBackButtonPressed() => OnBackButtonPressed();
 
-        public void ForceLayout() => LayoutChanged?.Invoke(this, EventArgs.Empty);
-
         internal void SendAppearing()
         {
             if (_hasAppeared)
@@ -395,7 +351,6 @@ namespace Xamarin.Forms
             }
             _hasAppeared = true;
             OnAppearing();
-            Appearing?.Invoke(this, EventArgs.Empty);
         }
 
         internal void SendDisappearing()
@@ -406,7 +361,6 @@ namespace Xamarin.Forms
             }
             _hasAppeared = false;
             OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
         public Task DisplayAlert(string title, string message, string cancel) => DisplayAlert(title, message, null, cancel);
@@ -454,11 +408,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.CreateAttached("BackButtonTitle", typeof(string), typeof(NavigationPage), null);
         public static readonly BindableProperty TitleViewProperty = BindableProperty.CreateAttached("TitleView", typeof(View), typeof(NavigationPage), null,
             propertyChanged: (b, o, n) => ContentView.SetChild(b as Element, o, n));
-        public static readonly BindableProperty TitleIconImageSourceProperty = BindableProperty.CreateAttached("TitleIconImageSource", typeof(ImageSource), typeof(NavigationPage), null);
-        public static readonly BindableProperty IconColorProperty = BindableProperty.CreateAttached("IconColor", typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarBackgroundProperty = BindableProperty.Create(nameof(BarBackground), typeof(Brush), typeof(NavigationPage), null);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
 
         readonly List<Page> _stack = new List<Page>();
 
@@ -476,34 +425,8 @@ namespace Xamarin.Forms
         Element IStackHost.Host => this;
 
         public Page CurrentPage => _stack.Count == 0 ? null : _stack[_stack.Count - 1];
-        public Page RootPage => _stack.Count == 0 ? null : _stack[0];
         internal override Page VisibleChild => CurrentPage;
         internal override IEnumerable<Element> LogicalChildrenInternal => CurrentPage == null ? Enumerable.Empty<Element>() : new Element[] { CurrentPage };
-
-        public Color BarBackgroundColor
-        {
-            get => (Color)GetValue(BarBackgroundColorProperty);
-            set => SetValue(BarBackgroundColorProperty, value);
-        }
-
-        public Brush BarBackground
-        {
-            get => (Brush)GetValue(BarBackgroundProperty);
-            set => SetValue(BarBackgroundProperty, value);
-        }
-
-        public Color BarTextColor
-        {
-            get => (Color)GetValue(BarTextColorProperty);
-            set => SetValue(BarTextColorProperty, value);
-        }
-
-        public event EventHandler<NavigationEventArgs> Pushed;
-        public event EventHandler<NavigationEventArgs> Popped;
-
-        internal void SendPushed(Page page) => Pushed?.Invoke(this, new NavigationEventArgs(page));
-
-        internal void SendPopped(Page page) => Popped?.Invoke(this, new NavigationEventArgs(page));
 
         protected override bool OnBackButtonPressed()
         {
@@ -525,18 +448,10 @@ namespace Xamarin.Forms
 
         public Task PopToRootAsync() => Navigation.PopToRootAsync();
 
-        public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-        public static bool GetHasBackButton(BindableObject page) => (bool)page.GetValue(HasBackButtonProperty);
         public static void SetHasBackButton(BindableObject page, bool value) => page.SetValue(HasBackButtonProperty, value);
-        public static string GetBackButtonTitle(BindableObject page) => (string)page.GetValue(BackButtonTitleProperty);
         public static void SetBackButtonTitle(BindableObject page, string value) => page.SetValue(BackButtonTitleProperty, value);
         public static View GetTitleView(BindableObject bindable) => (View)bindable.GetValue(TitleViewProperty);
-        public static void SetTitleView(BindableObject bindable, View value) => bindable.SetValue(TitleViewProperty, value);
-        public static ImageSource GetTitleIconImageSource(BindableObject bindable) => (ImageSource)bindable.GetValue(TitleIconImageSourceProperty);
-        public static void SetTitleIconImageSource(BindableObject bindable, ImageSource value) => bindable.SetValue(TitleIconImageSourceProperty, value);
-        public static Color GetIconColor(BindableObject bindable) => (Color)bindable.GetValue(IconColorProperty);
-        public static void SetIconColor(BindableObject bindable, Color value) => bindable.SetValue(IconColorProperty, value);
     }
 }
 

@@ -115,7 +115,6 @@ namespace Xamarin.Forms
     {
         public BindableProperty Property { get; set; }
         public object Value { get; set; }
-        public string TargetName { get; set; }
     }
 
     public interface IAttachedObject
@@ -134,9 +133,6 @@ namespace Xamarin.Forms
 
         public Type TargetType { get; }
         public Style BasedOn { get; set; }
-        public string BaseResourceKey { get; set; }
-        public bool ApplyToDerivedTypes { get; set; }
-        public bool CanCascade { get; set; }
         public string Class { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
         public IList<TriggerBase> Triggers { get; } = new List<TriggerBase>();
@@ -299,43 +295,6 @@ namespace Xamarin.Forms
         internal override bool IsMatch(BindableObject bindable) => Matches(bindable.GetValue(_valueProperty), Value);
     }
 
-    [ContentProperty("Setters")]
-    public sealed class Trigger : TriggerBase
-    {
-        readonly ConditionalWeakTable<BindableObject, System.ComponentModel.PropertyChangedEventHandler> _handlers = new ConditionalWeakTable<BindableObject, System.ComponentModel.PropertyChangedEventHandler>();
-
-        public Trigger(Type targetType) : base(targetType)
-        {
-        }
-
-        public BindableProperty Property { get; set; }
-        public object Value { get; set; }
-
-        internal override void OnAttachedTo(BindableObject bindable)
-        {
-            System.ComponentModel.PropertyChangedEventHandler h = (s, e) =>
-            {
-                if (e.PropertyName == Property?.PropertyName)
-                {
-                    Evaluate(bindable);
-                }
-            };
-            _handlers.Add(bindable, h);
-            bindable.PropertyChanged += h;
-        }
-
-        internal override void OnDetachingFrom(BindableObject bindable)
-        {
-            if (_handlers.TryGetValue(bindable, out var h))
-            {
-                bindable.PropertyChanged -= h;
-                _handlers.Remove(bindable);
-            }
-        }
-
-        internal override bool IsMatch(BindableObject bindable) => Property != null && Matches(bindable.GetValue(Property), Value);
-    }
-
     public abstract class Behavior : BindableObject, IAttachedObject
     {
         internal Behavior(Type associatedType)
@@ -354,33 +313,6 @@ namespace Xamarin.Forms
         }
 
         protected virtual void OnDetachingFrom(BindableObject bindable)
-        {
-        }
-    }
-
-    public abstract class Behavior<T> : Behavior where T : BindableObject
-    {
-        protected Behavior() : base(typeof(T))
-        {
-        }
-
-        protected override void OnAttachedTo(BindableObject bindable)
-        {
-            base.OnAttachedTo(bindable);
-            OnAttachedTo((T)bindable);
-        }
-
-        protected virtual void OnAttachedTo(T bindable)
-        {
-        }
-
-        protected override void OnDetachingFrom(BindableObject bindable)
-        {
-            OnDetachingFrom((T)bindable);
-            base.OnDetachingFrom(bindable);
-        }
-
-        protected virtual void OnDetachingFrom(T bindable)
         {
         }
     }
@@ -444,10 +376,6 @@ namespace Xamarin.Forms
 
         public IDictionary<BindableProperty, BindingBase> Bindings { get; } = new Dictionary<BindableProperty, BindingBase>();
         public IDictionary<BindableProperty, object> Values { get; } = new Dictionary<BindableProperty, object>();
-
-        public void SetBinding(BindableProperty property, BindingBase binding) => Bindings[property] = binding;
-
-        public void SetValue(BindableProperty property, object value) => Values[property] = value;
 
         internal static View CreateItemView(DataTemplate template, object item, BindableObject container)
         {

@@ -31,15 +31,8 @@ namespace Xamarin.Forms
         public bool IsDefault => !_set;
         public static Color Default => default(Color);
 
-        public double Luminosity
-        {
-            get { var max = Math.Max(R, Math.Max(G, B)); var min = Math.Min(R, Math.Min(G, B)); return (max + min) / 2; }
-        }
-
         public static Color FromRgb(int r, int g, int b) => new Color(r / 255.0, g / 255.0, b / 255.0);
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
-        public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
         public static Color FromUint(uint argb) => FromRgba((int)((argb >> 16) & 0xff), (int)((argb >> 8) & 0xff), (int)(argb & 0xff), (int)(argb >> 24));
 
         public static Color FromHex(string hex)
@@ -56,11 +49,6 @@ namespace Xamarin.Forms
             return FromUint(hex.Length == 6 ? 0xff000000 | v : v);
         }
 
-        public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
-        public Color WithAlpha(double alpha) => new Color(R, G, B, alpha);
-
-        public Color AddLuminosity(double delta) => new Color(R + delta, G + delta, B + delta, A);
-
         public string ToHex() => "#" + ((int)Math.Round(A * 255)).ToString("X2") + ((int)Math.Round(R * 255)).ToString("X2") + ((int)Math.Round(G * 255)).ToString("X2") + ((int)Math.Round(B * 255)).ToString("X2");
 
         public bool Equals(Color o) => _set == o._set && R == o.R && G == o.G && B == o.B && A == o.A;
@@ -70,7 +58,6 @@ namespace Xamarin.Forms
         public static bool operator !=(Color a, Color b) => !a.Equals(b);
         public override string ToString() => IsDefault ? "Default" : ToHex();
 
-        public static readonly Color Accent = FromHex("#FF2196F3");
         public static readonly Color Transparent = new Color(1, 1, 1, 0);
         public static readonly Color White = FromHex("#FFFFFF");
         public static readonly Color Black = FromHex("#000000");
@@ -82,29 +69,11 @@ namespace Xamarin.Forms
         public static readonly Color Purple = FromHex("#800080");
         public static readonly Color Pink = FromHex("#FFC0CB");
         public static readonly Color Gray = FromHex("#808080");
-        public static readonly Color LightGray = FromHex("#D3D3D3");
-        public static readonly Color DarkGray = FromHex("#A9A9A9");
-        public static readonly Color Silver = FromHex("#C0C0C0");
         public static readonly Color Brown = FromHex("#A52A2A");
         public static readonly Color Cyan = FromHex("#00FFFF");
-        public static readonly Color Aqua = FromHex("#00FFFF");
-        public static readonly Color Magenta = FromHex("#FF00FF");
-        public static readonly Color Fuchsia = FromHex("#FF00FF");
         public static readonly Color Lime = FromHex("#00FF00");
-        public static readonly Color Navy = FromHex("#000080");
         public static readonly Color Teal = FromHex("#008080");
-        public static readonly Color Maroon = FromHex("#800000");
-        public static readonly Color Olive = FromHex("#808000");
-        public static readonly Color Gold = FromHex("#FFD700");
-        public static readonly Color WhiteSmoke = FromHex("#F5F5F5");
-        public static readonly Color LightBlue = FromHex("#ADD8E6");
-        public static readonly Color DarkBlue = FromHex("#00008B");
-        public static readonly Color DarkRed = FromHex("#8B0000");
         public static readonly Color LightGreen = FromHex("#90EE90");
-        public static readonly Color DarkGreen = FromHex("#006400");
-        public static readonly Color Beige = FromHex("#F5F5DC");
-        public static readonly Color Coral = FromHex("#FF7F50");
-        public static readonly Color Tomato = FromHex("#FF6347");
     }
 
     public struct Thickness : IEquatable<Thickness>
@@ -126,9 +95,6 @@ namespace Xamarin.Forms
         public double Top { get; set; }
         public double Right { get; set; }
         public double Bottom { get; set; }
-        public double HorizontalThickness => Left + Right;
-        public double VerticalThickness => Top + Bottom;
-        public bool IsDefault => Left == 0 && Top == 0 && Right == 0 && Bottom == 0;
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
         public bool Equals(Thickness o) => Left == o.Left && Top == o.Top && Right == o.Right && Bottom == o.Bottom;
         public override bool Equals(object obj) => obj is Thickness t && Equals(t);
@@ -184,9 +150,6 @@ namespace Xamarin.Forms
 
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
         public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
         public bool Equals(GridLength o) => Value == o.Value && GridUnitType == o.GridUnitType;
         public override bool Equals(object obj) => obj is GridLength g && Equals(g);
@@ -234,7 +197,6 @@ namespace Xamarin.Forms
 
         public double X { get; set; }
         public double Y { get; set; }
-        public static Point Zero => new Point();
         public override string ToString() => $"{X},{Y}";
     }
 
@@ -247,7 +209,6 @@ namespace Xamarin.Forms
 
         public double Width { get; set; }
         public double Height { get; set; }
-        public static readonly Size Zero = new Size();
     }
 
     public struct Rectangle
@@ -265,7 +226,6 @@ namespace Xamarin.Forms
         public double Y { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public static Rectangle Zero => new Rectangle();
         public override string ToString() => $"{X},{Y},{Width},{Height}";
     }
 
@@ -279,28 +239,10 @@ namespace Xamarin.Forms
         }
 
         public static Keyboard Default { get; } = new Keyboard("Default");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
         public static Keyboard Email { get; } = new Keyboard("Email");
-        public static Keyboard Numeric { get; } = new Keyboard("Numeric");
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
         public static Keyboard Telephone { get; } = new Keyboard("Telephone");
         public static Keyboard Text { get; } = new Keyboard("Text");
-        public static Keyboard Url { get; } = new Keyboard("Url");
-        public static Keyboard Create(KeyboardFlags flags) => new Keyboard("Custom" + flags);
         public override string ToString() => _name;
-    }
-
-    [Flags]
-    public enum KeyboardFlags
-    {
-        None = 0,
-        CapitalizeSentence = 1,
-        Spellcheck = 2,
-        Suggestions = 4,
-        CapitalizeWord = 8,
-        CapitalizeCharacter = 16,
-        CapitalizeNone = 32,
-        All = -1
     }
 
     public enum NamedSize
@@ -348,49 +290,16 @@ namespace Xamarin.Forms
         End
     }
 
-    public enum TextType
-    {
-        Text,
-        Html
-    }
-
     public enum LineBreakMode
     {
-        NoWrap,
         WordWrap,
-        CharacterWrap,
-        HeadTruncation,
-        TailTruncation,
-        MiddleTruncation
+        TailTruncation
     }
 
     public enum Aspect
     {
         AspectFit,
-        AspectFill,
-        Fill
-    }
-
-    public enum ReturnType
-    {
-        Default,
-        Done,
-        Go,
-        Next,
-        Search,
-        Send
-    }
-
-    public enum ClearButtonVisibility
-    {
-        Never,
-        WhileEditing
-    }
-
-    public enum EditorAutoSizeOption
-    {
-        Disabled,
-        TextChanges
+        AspectFill
     }
 
     public enum StackOrientation
@@ -403,20 +312,17 @@ namespace Xamarin.Forms
     {
         Vertical,
         Horizontal,
-        Both,
-        Neither
+        Both
     }
 
     public enum ScrollBarVisibility
     {
         Default,
-        Always,
         Never
     }
 
     public enum ScrollToPosition
     {
-        MakeVisible,
         Start,
         Center,
         End
@@ -435,54 +341,16 @@ namespace Xamarin.Forms
         Horizontal
     }
 
-    public enum ItemSizingStrategy
-    {
-        MeasureAllItems,
-        MeasureFirstItem
-    }
-
-    public enum ItemsUpdatingScrollMode
-    {
-        KeepItemsInView,
-        KeepScrollOffset,
-        KeepLastItemInView
-    }
-
-    public enum SnapPointsType
-    {
-        None,
-        Mandatory,
-        MandatorySingle
-    }
-
-    public enum SnapPointsAlignment
-    {
-        Start,
-        Center,
-        End
-    }
-
     public enum SwipeMode
     {
         Reveal,
         Execute
     }
 
-    public enum SwipeBehaviorOnInvoked
-    {
-        Auto,
-        Close,
-        RemainOpen
-    }
-
     public enum TargetIdiom
     {
-        Unsupported,
         Phone,
-        Tablet,
-        Desktop,
-        TV,
-        Watch
+        Tablet
     }
 
     public enum OSAppTheme
@@ -492,13 +360,6 @@ namespace Xamarin.Forms
         Dark
     }
 
-    public enum FlowDirection
-    {
-        MatchParent,
-        LeftToRight,
-        RightToLeft
-    }
-
     public enum ToolbarItemOrder
     {
         Default,
@@ -506,77 +367,16 @@ namespace Xamarin.Forms
         Secondary
     }
 
-    public enum FlyoutBehavior
-    {
-        Disabled,
-        Flyout,
-        Locked
-    }
-
-    public enum FlyoutDisplayOptions
-    {
-        AsSingleItem,
-        AsMultipleItems
-    }
-
     public enum SearchBoxVisibility
     {
         Hidden,
-        Collapsible,
         Expanded
-    }
-
-    public enum FlexDirection
-    {
-        Column,
-        ColumnReverse,
-        Row,
-        RowReverse
     }
 
     public enum FlexWrap
     {
         NoWrap,
-        Wrap,
-        Reverse
-    }
-
-    public enum FlexJustify
-    {
-        Start = 1,
-        Center = 2,
-        End = 3,
-        SpaceBetween = 4,
-        SpaceAround = 5,
-        SpaceEvenly = 6
-    }
-
-    public enum FlexAlignItems
-    {
-        Stretch = 1,
-        Center = 2,
-        Start = 3,
-        End = 4
-    }
-
-    public enum FlexAlignContent
-    {
-        Stretch = 1,
-        Center = 2,
-        Start = 3,
-        End = 4,
-        SpaceBetween = 5,
-        SpaceAround = 6,
-        SpaceEvenly = 7
-    }
-
-    public enum FlexAlignSelf
-    {
-        Auto = 0,
-        Stretch = 1,
-        Center = 2,
-        Start = 3,
-        End = 4
+        Wrap
     }
 
     public enum FlexPosition
@@ -589,12 +389,6 @@ namespace Xamarin.Forms
     public enum AbsoluteLayoutFlags
     {
         None = 0,
-        XProportional = 1,
-        YProportional = 2,
-        WidthProportional = 4,
-        HeightProportional = 8,
-        PositionProportional = 3,
-        SizeProportional = 12,
         All = 15
     }
 }
