@@ -60,14 +60,9 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((ItemsView)b).OnItemsSourceChanged((IEnumerable)o, (IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsView), null,
             propertyChanged: (b, o, n) => ((ItemsView)b).RebuildItems());
-        public static readonly BindableProperty EmptyViewProperty = BindableProperty.Create(nameof(EmptyView), typeof(object), typeof(ItemsView), null,
-            propertyChanged: (b, o, n) => ((ItemsView)b).RebuildItems());
-        public static readonly BindableProperty EmptyViewTemplateProperty = BindableProperty.Create(nameof(EmptyViewTemplate), typeof(DataTemplate), typeof(ItemsView), null,
-            propertyChanged: (b, o, n) => ((ItemsView)b).RebuildItems());
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ItemsView), ScrollBarVisibility.Default);
 
         readonly List<View> _itemViews = new List<View>();
-        View _emptyView;
 
         public IEnumerable ItemsSource
         {
@@ -81,25 +76,13 @@ namespace Xamarin.Forms
             set => SetValue(ItemTemplateProperty, value);
         }
 
-        public object EmptyView
-        {
-            get => GetValue(EmptyViewProperty);
-            set => SetValue(EmptyViewProperty, value);
-        }
-
-        public DataTemplate EmptyViewTemplate
-        {
-            get => (DataTemplate)GetValue(EmptyViewTemplateProperty);
-            set => SetValue(EmptyViewTemplateProperty, value);
-        }
-
         public ScrollBarVisibility HorizontalScrollBarVisibility
         {
             get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty);
             set => SetValue(HorizontalScrollBarVisibilityProperty, value);
         }
 
-        internal override IEnumerable<Element> LogicalChildrenInternal => _itemViews.Count > 0 || _emptyView == null ? _itemViews : new Element[] { _emptyView };
+        internal override IEnumerable<Element> LogicalChildrenInternal => _itemViews;
 
         void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
@@ -136,34 +119,12 @@ namespace Xamarin.Forms
                 }
             }
             _itemViews.Clear();
-            if (_emptyView != null && _emptyView.Parent == this)
-            {
-                _emptyView.Parent = null;
-            }
-            _emptyView = null;
             var template = ItemTemplate;
             foreach (var item in ItemsSource?.Cast<object>().ToList() ?? new List<object>())
             {
                 var view = DataTemplate.CreateItemView(template, item, this);
                 _itemViews.Add(view);
                 view.Parent = this;
-            }
-            if (_itemViews.Count == 0)
-            {
-                var empty = EmptyViewTemplate != null ? EmptyViewTemplate.CreateContent() as View : EmptyView as View;
-                if (empty == null && EmptyView != null)
-                {
-                    empty = new Label { Text = EmptyView.ToString() };
-                }
-                if (empty != null)
-                {
-                    if (EmptyViewTemplate != null)
-                    {
-                        empty.BindingContext = EmptyView;
-                    }
-                    _emptyView = empty;
-                    empty.Parent = this;
-                }
             }
             OnItemsRebuilt();
         }

@@ -396,8 +396,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => SourceChanged(b, (IEnumerable)o, (IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.CreateAttached("ItemTemplate", typeof(DataTemplate), typeof(Layout<View>), null, propertyChanged: (b, o, n) => Fill(b));
         public static readonly BindableProperty ItemTemplateSelectorProperty = BindableProperty.CreateAttached("ItemTemplateSelector", typeof(DataTemplateSelector), typeof(Layout<View>), null, propertyChanged: (b, o, n) => Fill(b));
-        public static readonly BindableProperty EmptyViewProperty = BindableProperty.CreateAttached("EmptyView", typeof(object), typeof(Layout<View>), null, propertyChanged: (b, o, n) => Fill(b));
-        public static readonly BindableProperty EmptyViewTemplateProperty = BindableProperty.CreateAttached("EmptyViewTemplate", typeof(DataTemplate), typeof(Layout<View>), null, propertyChanged: (b, o, n) => Fill(b));
         static readonly ConditionalWeakTable<BindableObject, NotifyCollectionChangedEventHandler> Handlers = new ConditionalWeakTable<BindableObject, NotifyCollectionChangedEventHandler>();
 
         public static IEnumerable GetItemsSource(BindableObject b) => (IEnumerable)b.GetValue(ItemsSourceProperty);
@@ -405,8 +403,6 @@ namespace Xamarin.Forms
         public static DataTemplate GetItemTemplate(BindableObject b) => (DataTemplate)b.GetValue(ItemTemplateProperty);
         public static void SetItemTemplate(BindableObject b, DataTemplate value) => b.SetValue(ItemTemplateProperty, value);
         public static DataTemplateSelector GetItemTemplateSelector(BindableObject b) => (DataTemplateSelector)b.GetValue(ItemTemplateSelectorProperty);
-        public static object GetEmptyView(BindableObject b) => b.GetValue(EmptyViewProperty);
-        public static DataTemplate GetEmptyViewTemplate(BindableObject b) => (DataTemplate)b.GetValue(EmptyViewTemplateProperty);
 
         static void SourceChanged(BindableObject b, IEnumerable oldValue, IEnumerable newValue)
         {
@@ -447,19 +443,9 @@ namespace Xamarin.Forms
                 return;
             }
             var template = GetItemTemplate(b) ?? GetItemTemplateSelector(b);
-            var any = false;
             foreach (var item in source.Cast<object>().ToList())
             {
                 layout.Children.Add(DataTemplate.CreateItemView(template, item, layout));
-                any = true;
-            }
-            if (!any)
-            {
-                var empty = GetEmptyViewTemplate(b)?.CreateContent() ?? GetEmptyView(b);
-                if (empty != null)
-                {
-                    layout.Children.Add(empty as View ?? new Label { Text = empty.ToString() });
-                }
             }
         }
     }
