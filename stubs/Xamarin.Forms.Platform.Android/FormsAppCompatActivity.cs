@@ -447,6 +447,11 @@ namespace Xamarin.Forms.Platform.Android
 
         void Back()
         {
+            if (Dialog != null)
+            {
+                Dialog = null;
+                return;
+            }
             var main = Application.Current?.MainPage;
             var top = main?.Navigation.ModalStack.LastOrDefault();
             if ((top ?? main)?.SendBackButtonPressed() == true)

@@ -58,6 +58,9 @@ namespace BelvoLix.Tests
             var shown = phone.Do("tap Warenkorb", "Jetzt bestellen");
             Assert.Contains("Ihre Daten", shown);
             Assert.DoesNotContain("Lieferadresse", shown);
+            phone.Do("tap Jetzt bestellen", "ALERT Fehler: Bitte geben Sie Ihren Vornamen ein!");
+            phone.Send("answer OK");
+            Assert.Empty(server.Get("/operator/orders").AsArray());
             phone.Do("tap Daten bearbeiten", "Speichern (tap)");
             phone.Send("type Vorname Eva");
             phone.Send("type Nachname Abhol");

@@ -148,7 +148,7 @@ namespace BelvoLix.Tests
             Assert.False(Open("00:00-00:00 & 00:00-00:00"));
             Assert.True(Open("heute geschlossen"));
             HolidayRepository.Holidays.Add(new Holiday(false, DateTime.Today, "Feiertag"));
-            Assert.False(Open("von 00:00 bis 24:00 Uhr"));
+            Assert.True(Open("von 00:00 bis 24:00 Uhr"));
         }
 
         [Fact]

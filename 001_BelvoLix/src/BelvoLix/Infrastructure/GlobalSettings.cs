@@ -5,7 +5,7 @@ namespace BelvoLix.Infrastructure
 {
     public static class GlobalSettings
     {
-        public static string MERCHANT_NAME { get; set; } = "Trattoria Belvedere";
+        public static string MERCHANT_NAME { get; set; } = "BelvoLix";
 
         public static string DEVICE_ID
         {

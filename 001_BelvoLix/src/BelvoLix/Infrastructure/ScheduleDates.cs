@@ -16,6 +16,6 @@ namespace BelvoLix.Infrastructure
         Holidays = 128,
         WeekDays = Monday | Tuesday | Wednesday | Thursday | Friday,
         WeekEnds = Saturday | Sunday,
-        Everyday = WeekDays | WeekEnds
+        Everyday = WeekDays | WeekEnds | Holidays
     }
 }

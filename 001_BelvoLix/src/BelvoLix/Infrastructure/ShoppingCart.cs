@@ -132,6 +132,24 @@ namespace BelvoLix.Infrastructure
 
         private async void PlaceOrder()
         {
+            if (Items.Count == 0)
+                return;
+            // what the address, person and payment editors require, in their words
+            var missing = new[]
+            {
+                (IsDelivery && string.IsNullOrWhiteSpace(PostalCode), "Bitte wählen Sie Ihre Postleitzahl"),
+                (IsDelivery && string.IsNullOrWhiteSpace(Street), "Bitte geben Sie Ihre Adresse ein!"),
+                (IsDelivery && string.IsNullOrWhiteSpace(StreetNumber), "Bitte geben Sie Ihre Hausnummer ein!"),
+                (string.IsNullOrWhiteSpace(FirstName), "Bitte geben Sie Ihren Vornamen ein!"),
+                (string.IsNullOrWhiteSpace(LastName), "Bitte geben Sie Ihren Nachnamen ein!"),
+                (string.IsNullOrWhiteSpace(Phone), "Bitte geben Sie Ihre Telefonnummer ein!"),
+                (string.IsNullOrWhiteSpace(SelectedPaymentType), "Bitte wählen Sie Ihre Zahlungsart")
+            }.FirstOrDefault(x => x.Item1).Item2;
+            if (missing != null)
+            {
+                await Shell.Current.DisplayAlert("Fehler", missing, "OK");
+                return;
+            }
             var model = ToPushOrderModel();
             var ret = await AppDataFactory.PushOrder(model);
             if (!ret.success)
