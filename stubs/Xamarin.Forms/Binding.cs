@@ -269,7 +269,7 @@ namespace Xamarin.Forms
                     }
                 }
             }
-            var byContext = r.Mode == RelativeBindingSourceMode.FindAncestorBindingContext || !typeof(Element).GetTypeInfo().IsAssignableFrom(r.AncestorType.GetTypeInfo());
+            var byContext = r.Mode == RelativeBindingSourceMode.FindAncestorBindingContext;
             var level = r.AncestorLevel < 1 ? 1 : r.AncestorLevel;
             object last = null;
             for (var e = el.Parent; e != null; e = e.Parent)

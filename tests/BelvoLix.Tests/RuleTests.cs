@@ -66,6 +66,7 @@ namespace BelvoLix.Tests
             Assert.False(On("2025-03-04 15:00", "11:00-14:00,17:00-22:00"));
             Assert.True(On("2025-03-04 22:00", "11:00-14:00,17:00-22:00"));
             Assert.False(On("2025-03-04 22:01", "11:00-14:00,17:00-22:00"));
+            Assert.True(On("2025-03-04 18:00", "11:00-14:00, 17:00-22:00"));
             Assert.False(On("2025-03-04 12:00", "00:00-00:00"));
             Assert.False(On("2025-03-04 12:00", ""));
             Assert.False(IsActiveOn(At("2025-03-04 12:00"), false, "00:00-23:59", "", ScheduleDates.Everyday));
@@ -111,7 +112,8 @@ namespace BelvoLix.Tests
         {
             Assert.Equal(ScheduleDates.Everyday, GetDays("11111111"));
             Assert.Equal(ScheduleDates.None, GetDays("00000000"));
-            Assert.Equal(ScheduleDates.WeekDays, GetDays("11111001"));
+            Assert.Equal(ScheduleDates.WeekDays | ScheduleDates.Holidays, GetDays("11111001"));
+            Assert.Equal(ScheduleDates.WeekDays, GetDays("11111000"));
             Assert.Equal(ScheduleDates.WeekEnds, GetDays("00000110"));
             Assert.Equal(ScheduleDates.Monday | ScheduleDates.Wednesday | ScheduleDates.Holidays, GetDays("10100001"));
             Assert.Equal(ScheduleDates.None, GetDays("1111"));
@@ -228,6 +230,8 @@ namespace BelvoLix.Tests
             Assert.Equal(("Unterwegs", true, false, "indelivery"), (late.Step4Title, late.Step4Success, late.Step5Visible, late.Animation));
             var onTheWay = new OrderStatusPageViewModel(Order(true, 1), "1004", Status(2, 30, true));
             Assert.Equal(("Wird zubereitet", "indelivery", true), (onTheWay.Step4Title, onTheWay.Animation, onTheWay.AnimationLoop));
+            var cancelledLate = new OrderStatusPageViewModel(Order(true, 60), "1005", Status(3));
+            Assert.Equal(("Storniert", false, false), (cancelledLate.Step3Title, cancelledLate.Step4Success, cancelledLate.Step5Visible));
         }
 
         [Fact]
@@ -276,6 +280,9 @@ namespace BelvoLix.Tests
             cart.Add(new ShoppingCartItem(items.Single(x => x.id == "101")));
             cart.Add(new ShoppingCartItem(items.Single(x => x.id == "101")));
             Assert.Equal((3, 5), (cart.Items.Count, cart.ItemCount));
+            cart.Add(new ShoppingCartItem(items.Single(x => x.id == "101")) { Note = "ohne Knoblauch" });
+            Assert.Equal((4, "ohne Knoblauch"), (cart.Items.Count, cart.Items.Last().Note));
+            cart.Remove(cart.Items.Last());
             Assert.Equal(32.60m + 8.50m + 2 * 5.90m, cart.ItemTotal);
             cart.CurrentOrderType = OrderType.Delivery;
             cart.PostalCode = "1060";

@@ -14,6 +14,7 @@ namespace BelvoLix.Views
     {
         public OrderStatusPageViewModel viewModel { get; set; }
         bool _shouldUpdate = false;
+        int _timerCount = 0;
 
         public OrderStatusPage(PushOrderModel order, string orderId, AppDataFactory.StatusData lastData = null)
         {
@@ -38,11 +39,12 @@ namespace BelvoLix.Views
         {
             base.OnAppearing();
             _shouldUpdate = true;
+            var timer = ++_timerCount;
             // Start periodic status polling every 5s while page is visible
             Device.StartTimer(TimeSpan.FromSeconds(5), () =>
             {
                 UpdateStatus();
-                return _shouldUpdate; // keep timer running until page disappears
+                return _shouldUpdate && timer == _timerCount; // keep timer running until page disappears or a newer timer starts
             });
         }
 

@@ -139,10 +139,10 @@ namespace BelvoLix.Views
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await Task.Delay(500);
+                isVisibleNow = true;
                 if (!inited || RepeaterItems.ItemsSource == null)
                 {
                     RepeaterItems.SetBinding(Controls.Repeater.ItemsSourceProperty, "Categories");
-                    isVisibleNow = true;
                     viewModel.OnAppearing();
                     GetLocationAsync();
                 }
@@ -161,16 +161,13 @@ namespace BelvoLix.Views
         {
             try
             {
+                eventScrollPosition = scrollView.ScrollY;
                 await Task.Delay(250);
-                if (eventScrollPosition == 0)
-                {
-                    eventScrollPosition = lastScrollPosition;
-                }
+                lastScrollPosition = scrollView.ScrollY;
                 if (isVisibleNow && lastScrollPosition == eventScrollPosition)
                 {
                     Sheet.OnSoftChange();
                 }
-                lastScrollPosition = scrollView.ScrollY;
             }
             catch { }
         }

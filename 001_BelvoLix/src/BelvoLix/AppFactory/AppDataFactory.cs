@@ -319,7 +319,7 @@ namespace BelvoLix.Infrastructure
                     if (_current != null)
                     {
                         LoadImages();
-                        OnDataLoaded();
+                        Device.BeginInvokeOnMainThread(OnDataLoaded);
                     }
                 }
                 catch
@@ -341,8 +341,7 @@ namespace BelvoLix.Infrastructure
             try
             {
                 var isNetAvailable = Connectivity.NetworkAccess == NetworkAccess.Internet
-                                     || Connectivity.NetworkAccess == NetworkAccess.ConstrainedInternet
-                                     || Connectivity.NetworkAccess == NetworkAccess.None;
+                                     || Connectivity.NetworkAccess == NetworkAccess.ConstrainedInternet;
 
                 if (_current != null)
                 {
@@ -467,8 +466,7 @@ namespace BelvoLix.Infrastructure
                     }
 
                     isNetAvailable = Connectivity.NetworkAccess == NetworkAccess.Internet
-                                     || Connectivity.NetworkAccess == NetworkAccess.ConstrainedInternet
-                                     || Connectivity.NetworkAccess == NetworkAccess.None;
+                                     || Connectivity.NetworkAccess == NetworkAccess.ConstrainedInternet;
 
                     #region PARSE IMAGES
                     if (!isNetAvailable)
@@ -539,8 +537,7 @@ namespace BelvoLix.Infrastructure
                     #endregion
 
                     isNetAvailable = Connectivity.NetworkAccess == NetworkAccess.Internet
-                                     || Connectivity.NetworkAccess == NetworkAccess.ConstrainedInternet
-                                     || Connectivity.NetworkAccess == NetworkAccess.None;
+                                     || Connectivity.NetworkAccess == NetworkAccess.ConstrainedInternet;
                     #region LOAD HOME IMAGES
                     if (isNetAvailable)
                     {

@@ -54,7 +54,7 @@ namespace BelvoLix.Infrastructure
         // identical plain lines are merged; lines with selections or notes stay separate
         public void Add(ShoppingCartItem cartItem)
         {
-            var same = cartItem.HasSelection ? null : Items.FirstOrDefault(x => x.Item == cartItem.Item && !x.HasSelection && string.IsNullOrWhiteSpace(x.Note));
+            var same = cartItem.HasSelection || !string.IsNullOrWhiteSpace(cartItem.Note) ? null : Items.FirstOrDefault(x => x.Item == cartItem.Item && !x.HasSelection && string.IsNullOrWhiteSpace(x.Note));
             if (same != null)
                 same.Quantity += cartItem.Quantity;
             else

@@ -852,7 +852,7 @@ namespace BelvoLix.ViewModels
             Step3Processing = data.Status == 1;
             Step3NextStepVisible = (data.Status != 3 && data.Status != -1 && !Step3Processing);
             Step3Title = (data.Status == 3 || data.Status == -1) ? "Storniert" : Step3Processing ? "Warten auf Bestätigung" : "Bestätigt (" + data.ConfirmationValue + " Minuten)";
-            Step3SubTitle = (data.Status == 3 || data.Status == -1) ? "Ihre Bestellung wurde leider storniert": "Wir haben Ihre Bestellung bestätigt";
+            Step3SubTitle = (data.Status == 3 || data.Status == -1) ? "Ihre Bestellung wurde leider storniert": Step3Processing ? "Ihre Bestellung wartet auf Bestätigung" : "Wir haben Ihre Bestellung bestätigt";
             Step3Date = Order.CreatedDate.ToString("dd.MM.yyyy HH:mm");
             Step3Visible = true;
             Step3Success = (data.Status == 2 || data.Status == 3 || data.Status == -1 || data.Status == 4);
@@ -867,7 +867,7 @@ namespace BelvoLix.ViewModels
             Step4SubTitle = Order.IsDelivery ? "Ihre Bestellung ist am Weg zu Ihnen" : "Ihre Bestellung ist jetzt abholbereit";
             Step4Date = Order.CreatedDate.ToString("dd.MM.yyyy HH:mm");
             Step4Visible = (data.Status == 3 || data.Status == -1) ? data.IsOnTheWay && data.Status != 4 : true;
-            Step4Success = data.Status == 4 || ((Order.IsDelivery ? DateTime.Now.AddMinutes(-25) : DateTime.Now.AddMinutes(-15)) >= Order.OptimizedCreatedDate() && (data.Status == 2 || data.Status == 3 || data.Status == -1 || data.Status == 4));
+            Step4Success = data.Status == 4 || ((Order.IsDelivery ? DateTime.Now.AddMinutes(-25) : DateTime.Now.AddMinutes(-15)) >= Order.OptimizedCreatedDate() && (data.Status == 2 || data.Status == 4));
         }
 
         public void SetStep5Details(AppDataFactory.StatusData data)

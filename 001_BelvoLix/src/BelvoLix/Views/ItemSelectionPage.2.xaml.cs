@@ -26,7 +26,7 @@ namespace BelvoLix.Views {
                 root.SetBinding(VisualElement.OpacityProperty, new Binding("Opacity"));
                 root.SetBinding(VisualElement.InputTransparentProperty, new Binding("InputTransparent"));
                 root.SetBinding(TouchEffect.CommandProperty, new Binding("ChoiceItemCommand",
-                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ShoppingCartItem))));
+                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ShoppingCartItem))));
                 root.SetBinding(TouchEffect.CommandParameterProperty, new Binding("."));
                 root.SetValue(TouchEffect.AnimationDurationProperty, 120);
                 root.SetValue(TouchEffect.AnimationEasingProperty, Easing.CubicInOut);

@@ -296,7 +296,7 @@ namespace BelvoLix.Views
 
                 if (Infrastructure.AppDataFactory.Current != null)
                 {
-                    AssignLogo();
+                    await Task.Run(() => AssignLogo());
                 }
 
             } while (Infrastructure.AppDataFactory.Current == null);

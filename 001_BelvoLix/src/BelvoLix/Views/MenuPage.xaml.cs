@@ -89,7 +89,8 @@ namespace BelvoLix.Views
             logo.WidthRequest = 250;
             logo.HeightRequest = 125;
             logo.SetBinding(VisualElement.IsVisibleProperty,
-                new Binding("Logo", converter: (IValueConverter)Resource("notEmptyToVisibleConverter")));
+                new Binding("Logo", converter: (IValueConverter)Resource("notEmptyToVisibleConverter"),
+                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(MenuPageViewModel))));
             logo.Margin = Device.RuntimePlatform == Device.iOS
                 ? new Thickness(0, -120, 0, 30)
                 : new Thickness(0, 0, 10, 30);
@@ -130,7 +131,8 @@ namespace BelvoLix.Views
             developerLogo.HeightRequest = 40;
             developerLogo.InputTransparent = true;
             developerLogo.SetBinding(VisualElement.IsVisibleProperty,
-                new Binding("DeveloperLogo", converter: (IValueConverter)Resource("notEmptyToVisibleConverter")));
+                new Binding("DeveloperLogo", converter: (IValueConverter)Resource("notEmptyToVisibleConverter"),
+                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(MenuPageViewModel))));
             footer.Children.Add(developerLogo);
             grid.Children.Add(footer);
 

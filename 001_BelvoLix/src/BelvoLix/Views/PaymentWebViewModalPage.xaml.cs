@@ -102,12 +102,12 @@ namespace BelvoLix.Views
                                 try
                                 {
                                     CurrentState.CurrentOrder.Status = ret.result.Data;
+                                    CurrentState.SaveOrders();
                                 }
                                 catch
                                 {
                                 }
                             });
-                            CurrentState.SaveOrders();
                         }
 
                         if (ret.result.Data.Status != 0)

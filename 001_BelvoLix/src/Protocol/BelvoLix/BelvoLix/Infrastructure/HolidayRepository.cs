@@ -31,7 +31,10 @@ namespace BelvoLix.Infrastructure
 
 		public static bool IsHolidayOnDate(DateTime value)
 		{
-			return Holidays.Any(k => ((k.IsFix == false && (k.HolidayDate.Date - value.Date).Days == 0) || (k.IsFix && k.HolidayDate.Month == value.Month && k.HolidayDate.Day == value.Day)));
+			var holidays = Holidays;
+			if (holidays.Any() && holidays.All(k => k.HolidayDate.Year != value.Year))
+				holidays = AustrianHolidayCalculator.GetInstance(value.Year).GetAllHolidays().ToList();
+			return holidays.Any(k => ((k.IsFix == false && (k.HolidayDate.Date - value.Date).Days == 0) || (k.IsFix && k.HolidayDate.Month == value.Month && k.HolidayDate.Day == value.Day)));
 		}
 
 		static List<Holiday> _Holidays;

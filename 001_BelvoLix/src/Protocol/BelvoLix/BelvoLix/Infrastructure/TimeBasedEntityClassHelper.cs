@@ -42,13 +42,13 @@ namespace BelvoLix.Infrastructure
 
 			var parts = Hours.Split('|');
 			if (parts.Count() > 0)
-				ranges = parts[(parts.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).ToList();
+				ranges = parts[(parts.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).Select(k => k.Trim()).ToList();
 
 			if (!string.IsNullOrWhiteSpace(DisabledHours))
 			{
 				var partsDisabled = DisabledHours.Split('|').ToList();
 				if (partsDisabled.Count() > 0)
-					rangesDisabled = partsDisabled[(partsDisabled.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).ToList();
+					rangesDisabled = partsDisabled[(partsDisabled.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).Select(k => k.Trim()).ToList();
 			}
 
 			if (ranges.Count == 0)
@@ -119,9 +119,9 @@ namespace BelvoLix.Infrastructure
 					else if (dayString == "00000000")
 						result = ScheduleDates.None;
 					else if (dayString == "11111001" || dayString == "11111000")
-						result = ScheduleDates.WeekDays;
+						result = ScheduleDates.WeekDays | (dayString[7] == '1' ? ScheduleDates.Holidays : ScheduleDates.None);
 					else if (dayString == "00000111" || dayString == "00000110")
-						result = ScheduleDates.WeekEnds;
+						result = ScheduleDates.WeekEnds | (dayString[7] == '1' ? ScheduleDates.Holidays : ScheduleDates.None);
 					else
 					{
 						if (dayString[0] == '1')
@@ -181,13 +181,13 @@ namespace BelvoLix.Infrastructure
 
 			var parts = Hours.Split('|');
 			if (parts.Count() > 0)
-				ranges = parts[(parts.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).ToList();
+				ranges = parts[(parts.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).Select(k => k.Trim()).ToList();
 
 			if (!string.IsNullOrWhiteSpace(DisabledHours))
 			{
 				var partsDisabled = DisabledHours.Split('|').ToList();
 				if (partsDisabled.Count() > 0)
-					rangesDisabled = partsDisabled[(partsDisabled.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).ToList();
+					rangesDisabled = partsDisabled[(partsDisabled.Count() > dayindex) ? dayindex : 0].Split(',').Where(k => Regex.IsMatch(k.Trim(), @"[0-9]{1,2}:[0-9]{1,2}-[0-9]{1,2}:[0-9]{1,2}")).Select(k => k.Trim()).ToList();
 			}
 
 			if (ranges.Count == 0)
