@@ -16,6 +16,8 @@ namespace BelvoLix.Tests
             shown = shown.Substring(shown.LastIndexOf("== OrderView"));
             foreach (var text in new[] { "Vorspeisen (tap)", "Pasta al forno (tap)", "Zum Start", "Im Ofen überbacken", "Geröstetes Brot", "vegetarisch", "sehr scharf", "beliebt", "€ 12,90" })
                 Assert.Contains(text, shown);
+            phone.Do("tap Pizza Margherita", "== ItemSelectionPage (modal)");
+            phone.Do("back", "== OrderView");
             phone.WaitFor("== OrderTypeSelectorModalPage (modal)");
             Assert.DoesNotContain("(modal)", phone.Do("tap Lieferung", "Mineralwasser"));
             phone.Send("tap Warenkorb");

@@ -118,10 +118,10 @@ namespace BelvoLix.Views
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await Task.Delay(500);
+                isVisibleNow = true;
                 if (!inited || RepeaterItems.ItemsSource == null)
                 {
                     RepeaterItems.SetBinding(Controls.Repeater.ItemsSourceProperty, "Categories");
-                    isVisibleNow = true;
                     viewModel.OnAppearing();
                     GetLocationAsync();
                 }

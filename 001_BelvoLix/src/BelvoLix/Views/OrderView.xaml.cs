@@ -203,10 +203,10 @@ namespace BelvoLix.Views
                 {
                     await Task.Delay(300);
                 }
+                isVisibleNow = true;
                 if (RepeaterItems.ItemsSource == null)
                 {
                     RepeaterItems.SetBinding(Repeater.ItemsSourceProperty, "Categories");
-                    isVisibleNow = true;
                     viewModel.OnAppearing();
                     GetLocationAsync();
                 }
