@@ -9,4 +9,4 @@ dotnet stubs/ResellerServer/bin/Debug/net10.0/ResellerServer.dll --port "$port" 
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
-BELVOLIX_SERVER_URL="http://127.0.0.1:$port" dotnet 002_BelvoLixAndroid/src/bin/Debug/net10.0/BelvoLix.Droid.dll
+BELVOLIX_SERVER_URL="http://127.0.0.1:$port" dotnet BelvoLix.Android/bin/Debug/net10.0/BelvoLix.Droid.dll
