@@ -624,11 +624,10 @@ namespace BelvoLix.Infrastructure
 
                             if (imageUrls.Any())
                             {
-                                imageUrls.ForEach(x =>
+                                imageUrls.ForEach(url =>
                                 {
                                     try
                                     {
-                                        var url = x;
                                         if (!string.IsNullOrWhiteSpace(url))
                                         {
                                             var hash = "";

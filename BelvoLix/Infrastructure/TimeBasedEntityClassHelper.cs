@@ -58,27 +58,25 @@ namespace BelvoLix.Infrastructure
 			if (rangesDisabled.Any(x => x == "00:00-23:59"))
 				return false;
 
-			var newmissionDate = date;
-
 			foreach (var range in rangesDisabled)
 			{
 				string fromTime = range.Substring(0, 5).Replace("24:", "00:");
 				string toTime = range.Substring(6, 5);
 
-				DateTime FromDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, Math.Min(23, Convert.ToInt32(fromTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(fromTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+				DateTime FromDate = new DateTime(date.Year, date.Month, date.Day, Math.Min(23, Convert.ToInt32(fromTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(fromTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 				DateTime ToDate = new DateTime();
 				if (toTime.StartsWith("24:"))
 				{
-					ToDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, 0, Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+					ToDate = new DateTime(date.Year, date.Month, date.Day, 0, Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 					if (toTime.Substring(3, 2) == "59")
 						ToDate = ToDate.AddDays(1).Date;
 					else
 						ToDate = ToDate.AddDays(1);
 				}
 				else
-					ToDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, Math.Min(23, Convert.ToInt32(toTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+					ToDate = new DateTime(date.Year, date.Month, date.Day, Math.Min(23, Convert.ToInt32(toTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 
-				if (DateTime.Compare(FromDate, newmissionDate) <= 0 && DateTime.Compare(ToDate, newmissionDate) >= 0)
+				if (DateTime.Compare(FromDate, date) <= 0 && DateTime.Compare(ToDate, date) >= 0)
 					return false;
 			}
 
@@ -87,20 +85,20 @@ namespace BelvoLix.Infrastructure
 				string fromTime = range.Substring(0, 5).Replace("24:", "00:");
 				string toTime = range.Substring(6, 5);
 
-				DateTime FromDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, Math.Min(23, Convert.ToInt32(fromTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(fromTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+				DateTime FromDate = new DateTime(date.Year, date.Month, date.Day, Math.Min(23, Convert.ToInt32(fromTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(fromTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 				DateTime ToDate = new DateTime();
 				if (toTime.StartsWith("24:"))
 				{
-					ToDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, 0, Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+					ToDate = new DateTime(date.Year, date.Month, date.Day, 0, Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 					if (toTime.Substring(3, 2) == "59")
 						ToDate = ToDate.AddDays(1).Date;
 					else
 						ToDate = ToDate.AddDays(1);
 				}
 				else
-					ToDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, Math.Min(23, Convert.ToInt32(toTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+					ToDate = new DateTime(date.Year, date.Month, date.Day, Math.Min(23, Convert.ToInt32(toTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 
-				if (DateTime.Compare(FromDate, newmissionDate) <= 0 && DateTime.Compare(ToDate, newmissionDate) >= 0)
+				if (DateTime.Compare(FromDate, date) <= 0 && DateTime.Compare(ToDate, date) >= 0)
 					return true;
 			}
 
@@ -199,25 +197,23 @@ namespace BelvoLix.Infrastructure
 			if (rangesDisabled.Any(x => x == "00:00-23:59"))
 				return result;
 
-			var newmissionDate = date;
-
 			foreach (var range in ranges)
 			{
 				string fromTime = range.Substring(0, 5).Replace("24:", "00:");
 				string toTime = range.Substring(6, 5);
 
-				DateTime FromDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, Math.Min(23, Convert.ToInt32(fromTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(fromTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+				DateTime FromDate = new DateTime(date.Year, date.Month, date.Day, Math.Min(23, Convert.ToInt32(fromTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(fromTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 				DateTime ToDate = new DateTime();
 				if (toTime.StartsWith("24:"))
 				{
-					ToDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, 0, Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+					ToDate = new DateTime(date.Year, date.Month, date.Day, 0, Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 					if (toTime.Substring(3, 2) == "59")
 						ToDate = ToDate.AddDays(1).Date;
 					else
 						ToDate = ToDate.AddDays(1);
 				}
 				else
-					ToDate = new DateTime(newmissionDate.Year, newmissionDate.Month, newmissionDate.Day, Math.Min(23, Convert.ToInt32(toTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
+					ToDate = new DateTime(date.Year, date.Month, date.Day, Math.Min(23, Convert.ToInt32(toTime.Substring(0, 2))), Math.Min(59, Convert.ToInt32(toTime.Substring(3, 2))), 0, 0, DateTimeKind.Local);
 
 				result.Add(new Tuple<DateTime, DateTime>(FromDate, ToDate));
 			}

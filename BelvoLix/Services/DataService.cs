@@ -108,11 +108,11 @@ namespace BelvoLix.Services
                 {
                     if (openingTimes.Contains("von"))
                     {
-                        var oth = openingTimes.Split(new string[] { "bis" }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                        if (oth.Count > 1)
+                        var parts = openingTimes.Split(new string[] { "bis" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                        if (parts.Count > 1)
                         {
-                            var from = oth.FirstOrDefault().Replace("von", "").Trim(' ');
-                            var to = oth.LastOrDefault().Replace("bis", "").Replace("Uhr", "").Trim(' ');
+                            var from = parts.FirstOrDefault().Replace("von", "").Trim(' ');
+                            var to = parts.LastOrDefault().Replace("bis", "").Replace("Uhr", "").Trim(' ');
 
                             return TimeBasedEntityClassHelper.IsActiveNow(true, $"{from}-{to}", "", ScheduleDates.Everyday);
                         }
@@ -204,11 +204,11 @@ namespace BelvoLix.Services
                 {
                     if (openingTimes.Contains("von"))
                     {
-                        var oth = openingTimes.Split(new string[] { "bis" }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                        if (oth.Count > 1)
+                        var parts = openingTimes.Split(new string[] { "bis" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                        if (parts.Count > 1)
                         {
-                            var from = oth.FirstOrDefault().Replace("von", "").Trim(' ');
-                            var to = oth.LastOrDefault().Replace("bis", "").Replace("Uhr", "").Trim(' ');
+                            var from = parts.FirstOrDefault().Replace("von", "").Trim(' ');
+                            var to = parts.LastOrDefault().Replace("bis", "").Replace("Uhr", "").Trim(' ');
 
                             var startHour = 11;
                             var startMin = 0;

@@ -207,10 +207,10 @@ namespace BelvoLix.ViewModels
                     {
                         cat.subCategories.ForEach((subcat) =>
                         {
-                            var menuItems2 = service.GetItemsAsnyc(x => x.catId == subcat.id).Result;
-                            if (menuItems2.Any())
+                            var subCategoryItems = service.GetItemsAsnyc(x => x.catId == subcat.id).Result;
+                            if (subCategoryItems.Any())
                             {
-                                lst.Add(new MenuCategory(subcat, menuItems2));
+                                lst.Add(new MenuCategory(subcat, subCategoryItems));
                             }
                         });
                     }

@@ -7,9 +7,9 @@ namespace BelvoLix.ViewModels
 {
     public class PrivacyViewModel : BaseViewModel
     {
-        public PrivacyViewModel(Action OnAcceptCommand)
+        public PrivacyViewModel(Action onAccept)
         {
-            AcceptCommand = new Command(OnAcceptCommand);
+            AcceptCommand = new Command(onAccept);
 
             Toggle1 = new Command(OnToggle1);
             Toggle2 = new Command(OnToggle2);

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace BelvoLix.Views {
     public partial class ItemSelectionPage : ContentPage, INotifyPropertyChanged {
 
-        private sealed partial class ai {
+        private sealed partial class RadioItemTemplate {
 
             internal object LoadDataTemplate() {
                 var root = new Grid {

@@ -13,14 +13,14 @@ namespace BelvoLix.Views
                 Resources["choiceItemDataTemplateSelector"] = new ChoiceItemTemplateSelector
                 {
                     CheckTemplate = CreateChoiceItemTemplate(),
-                    RadioTemplate = new DataTemplate(new ai { root = this, parentValues = new object[] { this } }.LoadDataTemplate),
+                    RadioTemplate = new DataTemplate(new RadioItemTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate),
                     PlainTemplate = CreateItemTemplate()
                 };
                 return CreateChoiceGroupTemplate();
             }
         }
 
-        private sealed partial class ai
+        private sealed partial class RadioItemTemplate
         {
             internal ItemSelectionPage root;
             internal object[] parentValues;

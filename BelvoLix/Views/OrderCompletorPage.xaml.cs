@@ -44,11 +44,11 @@ namespace BelvoLix.Views
                             if(officesItems.Count>1 && CurrentState.Cart.CurrentLatitude > 0 && CurrentState.Cart.CurrentLongitude > 0)
                             {
                                 var offices = from x in officesItems
-                                              let d0 = CurrentState.Cart.GetDistance(CurrentState.Cart.CurrentLongitude,
+                                              let distance = CurrentState.Cart.GetDistance(CurrentState.Cart.CurrentLongitude,
                                                             CurrentState.Cart.CurrentLatitude,
                                                             x.Geopoint.Longitude, x.Geopoint.Latitude)
-                                              orderby d0
-                                              select new {Distance=d0, Office = x};
+                                              orderby distance
+                                              select new {Distance=distance, Office = x};
                                 var officeDetails = offices.FirstOrDefault();
                                 if (officeDetails != null)
                                     selectedOffice = officeDetails.Office.Name;

@@ -6,7 +6,7 @@ namespace BelvoLix.Views {
     
     public partial class OrderView : ContentPage {
         
-        private sealed partial class bs {
+        private sealed partial class ItemTemplate {
             
             internal object LoadDataTemplate() {
                 Frame frame = new Frame();

@@ -12,7 +12,7 @@ namespace BelvoLix.Views
 
         internal static object CreateItemView()
         {
-            return new bs().LoadDataTemplate();
+            return new ItemTemplate().LoadDataTemplate();
         }
 
         async void OnScrolled()
@@ -35,7 +35,7 @@ namespace BelvoLix.Views
             await Shell.Current.Navigation.PushAsync(new OrderCompletorPage());
         }
 
-        private sealed partial class bs
+        private sealed partial class ItemTemplate
         {
             internal OrderView root;
             internal object[] parentValues;

@@ -4,11 +4,11 @@ namespace BelvoLix.Views
 {
     public partial class OrderViewTest
     {
-        public DataTemplate TabTemplate => new DataTemplate(new cj { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+        public DataTemplate TabTemplate => new DataTemplate(new TabItemTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
 
         public DataTemplate CategoryTemplate => new DataTemplate(CreateCategoryHeaderView);
 
-        private sealed partial class cj
+        private sealed partial class TabItemTemplate
         {
             internal OrderViewTest root;
             internal object[] parentValues;

@@ -10,7 +10,7 @@ namespace BelvoLix.Views
 {
     public partial class OrderViewTest : ContentPage
     {
-        private sealed partial class cj
+        private sealed partial class TabItemTemplate
         {
             private static readonly PropertyInfo SetterValueProperty = typeof(Setter).GetRuntimeProperty("Value");
 

@@ -131,9 +131,9 @@ namespace BelvoLix.Views
         {
             if (!inited)
             {
-                var lazy = DependencyService.Get<ILodingPageService>();
-                lazy.InitLoadingPage(new LoadingPage());
-                lazy.ShowLoadingPage();
+                var loadingPageService = DependencyService.Get<ILodingPageService>();
+                loadingPageService.InitLoadingPage(new LoadingPage());
+                loadingPageService.ShowLoadingPage();
             }
             base.OnAppearing();
             Device.BeginInvokeOnMainThread(async () =>
@@ -173,8 +173,8 @@ namespace BelvoLix.Views
         }
         private void RepeaterItems_ItemsFinishedLoading(object sender, EventArgs e)
         {
-            var lazy = DependencyService.Get<ILodingPageService>();
-            lazy.HideLoadingPage();
+            var loadingPageService = DependencyService.Get<ILodingPageService>();
+            loadingPageService.HideLoadingPage();
             Device.StartTimer(TimeSpan.FromMilliseconds(4000), () =>
             {
                 if (isVisibleNow)
