@@ -4,8 +4,6 @@ namespace BelvoLix.Controls
 {
     public partial class BasketLineItem
     {
-        private BasketLineItem @this;
-
         public BasketLineItem()
         {
             InitializeComponent();

@@ -17,7 +17,6 @@ namespace BelvoLix.Controls
             nameScope.RegisterName("this", this);
             if (StyleId == null)
                 StyleId = "this";
-            @this = this;
 
             Resources.Add("RemoveDeleteIconConverter", new RemoveDeleteIconConverter());
 

@@ -12,7 +12,6 @@ namespace BelvoLix.CustomViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeGalleryTemplate : ContentView
     {
-        private HomeGalleryTemplate @this;
         private PancakeView statusView;
         private PancakeView orderButton;
         private StackLayout privacy;
@@ -29,8 +28,6 @@ namespace BelvoLix.CustomViews
 
         private void InitializeComponent()
         {
-            @this = this;
-
             var layout = new Grid
             {
                 RowDefinitions =

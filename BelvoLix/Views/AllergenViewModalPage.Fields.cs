@@ -5,7 +5,6 @@ namespace BelvoLix.Views
 {
     public partial class AllergenViewModalPage
     {
-        private AllergenViewModalPage @this;
         private Label lblTitle;
         private Label lblSubTitle;
         private PancakeView btnClose;
@@ -13,7 +12,6 @@ namespace BelvoLix.Views
         private sealed class AllergenItemTemplate
         {
             internal AllergenViewModalPage root;
-            internal object[] parentValues;
 
             internal object LoadDataTemplate()
             {
@@ -24,7 +22,6 @@ namespace BelvoLix.Views
         private sealed class InfoItemTemplate
         {
             internal AllergenViewModalPage root;
-            internal object[] parentValues;
 
             internal object LoadDataTemplate()
             {

@@ -16,8 +16,6 @@ namespace BelvoLix.Views
 
         private void InitializeComponent()
         {
-            @this = this;
-
             Shell.SetTabBarIsVisible(this, false);
             NavigationPage.SetHasNavigationBar(this, false);
             NavigationPage.SetHasBackButton(this, false);

@@ -8,8 +8,6 @@ namespace BelvoLix.Views
     {
         private void InitializeComponent()
         {
-            @this = this;
-
             Shell.SetTabBarIsVisible(this, false);
             this.SetAppThemeColor(VisualElement.BackgroundColorProperty,
                 (Color)Resource("PrimaryColorLight"),

@@ -1,7 +1,0 @@
-namespace BelvoLix.Views
-{
-    public partial class MenuPage
-    {
-        private MenuPage @this;
-    }
-}
