@@ -15,7 +15,7 @@ using static BelvoLix.Infrastructure.TimeBasedEntityClassHelper;
 
 namespace BelvoLix.Tests
 {
-    // The rules the jobs rest on, run in-process against the app's own classes. They share the app's statics
+    // The rules the pages rest on, run in-process against the app's own classes. They share the app's statics
     // (AppDataFactory.Current, CurrentState, DependencyService, LocalApplicationData), so they run one after another.
     public class RuleTests : IDisposable
     {

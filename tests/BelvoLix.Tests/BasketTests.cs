@@ -2,8 +2,8 @@ using Xunit;
 
 namespace BelvoLix.Tests
 {
-    // Jobs of choosing items with their options and a note, and of keeping the basket.
-    public class BasketJobTests
+    // Choosing items with their options and a note, and keeping the basket.
+    public class BasketTests
     {
         const string RadioOn = "\uE837 | ", RadioOff = "\uE836 | ", CheckOn = "\uE834 | ", CheckOff = "\uE835 | ", Delete = "\uE872";
 

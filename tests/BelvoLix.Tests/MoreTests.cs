@@ -3,8 +3,8 @@ using Xunit;
 
 namespace BelvoLix.Tests
 {
-    // Jobs of the home page, the "more" menu (contact, imprint, privacy, reservation) and the new-version prompt.
-    public class MoreJobTests
+    // The home page, the "more" menu (contact, imprint, privacy, reservation) and the new-version prompt.
+    public class MoreTests
     {
         [Fact]
         public void HomeShowsMerchantStatusAndBannersAndOpensMenu()

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace BelvoLix.Tests
 {
-    // Jobs of completing the order: delivery address and street, pickup person data, payment type.
-    public class CheckoutJobTests
+    // Completing the order: delivery address and street, pickup person data, payment type.
+    public class CheckoutTests
     {
         [Fact]
         public void DeliveryAddressWithStreetSelectorIsCheckedAndKept()
@@ -76,8 +76,8 @@ namespace BelvoLix.Tests
         }
     }
 
-    // Jobs of placing an order and following it: status steps, restart, online payment.
-    public class OrderJobTests
+    // Placing an order and following it: status steps, restart, online payment.
+    public class OrderTests
     {
         [Fact]
         public void DeliveryOrderIsPushedAndFollowedThroughItsStatus()

@@ -2,8 +2,8 @@ using Xunit;
 
 namespace BelvoLix.Tests
 {
-    // Job of spin and win: the spin page, the win recorded by the operator for this device, shown on the order page.
-    public class SpinJobTests
+    // Spin and win: the spin page, the win recorded by the operator for this device, shown on the order page.
+    public class SpinTests
     {
         [Fact]
         public void SpinAndWin()

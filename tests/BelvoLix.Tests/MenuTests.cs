@@ -2,8 +2,8 @@ using Xunit;
 
 namespace BelvoLix.Tests
 {
-    // Jobs of the order tab: the menu, the order type, search and allergens.
-    public class MenuJobTests
+    // The order tab: the menu, the order type, search and allergens.
+    public class MenuTests
     {
         [Fact]
         public void MenuListsCategoriesAndItemsThenAsksOrderType()

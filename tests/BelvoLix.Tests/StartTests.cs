@@ -2,8 +2,8 @@ using Xunit;
 
 namespace BelvoLix.Tests
 {
-    // Jobs of starting the app, through the real program against the server stand-in.
-    public class StartJobTests
+    // Starting the app, through the real program against the server stand-in.
+    public class StartTests
     {
         [Fact]
         public void ConsentIsAskedOnceThenHome()
