@@ -1,5 +1,6 @@
 using BelvoLix.Controls;
 using BelvoLix.Infrastructure;
+using BelvoLix.MaterialDesign;
 using BelvoLix.Renderers;
 using BelvoLix.ViewModels;
 using CarouselView.FormsPlugin.Abstractions;
@@ -126,7 +127,7 @@ namespace BelvoLix.CustomViews
 
             var orderIconSource = new FontImageSource
             {
-                Glyph = "\uF1CC",
+                Glyph = Icons.ShoppingBag,
                 Size = 26,
                 Color = Color.White
             };

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using BelvoLix.MaterialDesign;
 using BelvoLix.Services;
 using BelvoLix.Views;
 using Xamarin.Forms;
@@ -137,8 +138,8 @@ namespace BelvoLix.Infrastructure
             }
         }
 
-        public string CheckIcon => IsSelected ? "\uE834" : "\uE835";
-        public string RadioIcon => IsSelected ? "\uE837" : "\uE836";
+        public string CheckIcon => IsSelected ? Icons.CheckBox : Icons.CheckBoxOutlineBlank;
+        public string RadioIcon => IsSelected ? Icons.RadioButtonChecked : Icons.RadioButtonUnchecked;
 
         public event PropertyChangedEventHandler PropertyChanged;
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelvoLix.CustomViews;
 using BelvoLix.Infrastructure;
+using BelvoLix.MaterialDesign;
 using BelvoLix.Services;
 using BelvoLix.Views;
 using Xamarin.Essentials;
@@ -44,7 +45,7 @@ namespace BelvoLix.ViewModels
         public Color StatusBackgroundGradientStartColor => Color.FromHex(IsOpen ? "#21A45C" : "#C82A2D");
         public Color StatusBackgroundGradientEndColor => Color.FromHex(IsOpen ? "#26DA77" : "#F64D50");
         public Color StatusTextColor => Color.White;
-        public string StatusIcon => IsOpen ? "\uE8B5" : "\uE14B";
+        public string StatusIcon => IsOpen ? Icons.Schedule : Icons.Block;
         public string CurrentStatusText => IsOpen ? "Jetzt geöffnet" : "Derzeit geschlossen";
 
         private string _openingTimesFormatted;

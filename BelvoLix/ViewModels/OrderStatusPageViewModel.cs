@@ -1,4 +1,5 @@
 using BelvoLix.Infrastructure;
+using BelvoLix.MaterialDesign;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -328,7 +329,7 @@ namespace BelvoLix.ViewModels
         {
             get
             {
-                return Step1Success ? "\uE86C" : "\uE192";
+                return Step1Success ? Icons.CheckCircle : Icons.AccessTime;
             }
         }
 
@@ -426,7 +427,7 @@ namespace BelvoLix.ViewModels
         {
             get
             {
-                return Step2Success ? "\uE86C" : "\uE192";
+                return Step2Success ? Icons.CheckCircle : Icons.AccessTime;
             }
         }
 
@@ -528,9 +529,9 @@ namespace BelvoLix.ViewModels
             {
                 if (Step3Success && lastData != null && (lastData.Status == 3 || lastData.Status == -1))
                 {
-                    return "\uE5C9";
+                    return Icons.Cancel;
                 }
-                return Step3Success ? "\uE86C" : "\uE192";
+                return Step3Success ? Icons.CheckCircle : Icons.AccessTime;
             }
         }
 
@@ -632,7 +633,7 @@ namespace BelvoLix.ViewModels
         {
             get
             {
-                return Step4Success ? "\uE86C" : "\uE192";
+                return Step4Success ? Icons.CheckCircle : Icons.AccessTime;
             }
         }
 
@@ -729,7 +730,7 @@ namespace BelvoLix.ViewModels
         {
             get
             {
-                return Step5Success ? "\uE86C" : "\uE192";
+                return Step5Success ? Icons.CheckCircle : Icons.AccessTime;
             }
         }
 

@@ -1,4 +1,5 @@
 using BelvoLix.Infrastructure;
+using BelvoLix.MaterialDesign;
 using BelvoLix.Views;
 using System;
 using Xamarin.Forms;
@@ -70,7 +71,7 @@ namespace BelvoLix.ViewModels
         {
             get
             {
-                return _check1 ? "\uE834" : "\uE835";
+                return _check1 ? Icons.CheckBox : Icons.CheckBoxOutlineBlank;
 
             }
         }
@@ -79,7 +80,7 @@ namespace BelvoLix.ViewModels
         {
             get
             {
-                return _check2 ? "\uE834" : "\uE835";
+                return _check2 ? Icons.CheckBox : Icons.CheckBoxOutlineBlank;
             }
         }
 

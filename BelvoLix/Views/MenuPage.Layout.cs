@@ -1,3 +1,4 @@
+using BelvoLix.MaterialDesign;
 using BelvoLix.ViewModels;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
@@ -24,7 +25,7 @@ namespace BelvoLix.Views
             var backIcon = new FontImageSource
             {
                 FontFamily = (string)Resource("MaterialIcons"),
-                Glyph = "\uE5C4",
+                Glyph = Icons.ArrowBack,
                 Size = 45
             };
             SetOnPrimaryColor(backIcon, FontImageSource.ColorProperty);
@@ -94,13 +95,13 @@ namespace BelvoLix.Views
                 : new Thickness(0, 0, 10, 30);
             menuStack.Children.Add(logo);
 
-            var reservationEntry = CreateMenuEntry("\uE935", "Tisch reservieren", "OpenReservationPageCommand");
+            var reservationEntry = CreateMenuEntry(Icons.CalendarToday, "Tisch reservieren", "OpenReservationPageCommand");
             reservationEntry.SetBinding(VisualElement.IsVisibleProperty, "IsReservationEnabled");
             menuStack.Children.Add(reservationEntry);
 
-            menuStack.Children.Add(CreateMenuEntry("\uEA12", "Kontakt", "OpenContactPageCommand"));
-            menuStack.Children.Add(CreateMenuEntry("\uEA17", "Impressum", "OpenImpressumCommand"));
-            menuStack.Children.Add(CreateMenuEntry("\uE000", "Datenschutz", "OpenAgbCommand"));
+            menuStack.Children.Add(CreateMenuEntry(Icons.Storefront, "Kontakt", "OpenContactPageCommand"));
+            menuStack.Children.Add(CreateMenuEntry(Icons.Policy, "Impressum", "OpenImpressumCommand"));
+            menuStack.Children.Add(CreateMenuEntry(Icons.Error, "Datenschutz", "OpenAgbCommand"));
 
             outerStack.Children.Add(menuStack);
             scrollView.Content = outerStack;

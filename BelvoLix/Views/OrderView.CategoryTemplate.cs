@@ -1,4 +1,5 @@
 using BelvoLix.Renderers;
+using BelvoLix.MaterialDesign;
 using BelvoLix.Services;
 using BelvoLix.ViewModels;
 using Xamarin.CommunityToolkit.Effects;
@@ -129,7 +130,7 @@ namespace BelvoLix.Views
             var infoIcon = new FontImageSource
             {
                 FontFamily = (string)FindTemplateResource("MaterialIcons"),
-                Glyph = "\uE88E",
+                Glyph = Icons.Info,
                 Size = 15
             };
             infoIcon.SetAppThemeColor(FontImageSource.ColorProperty,

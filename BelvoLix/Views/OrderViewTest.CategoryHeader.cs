@@ -100,7 +100,7 @@ namespace BelvoLix.Views
 			var allergensGlyph = new FontImageSource
 			{
 				FontFamily = (string)FindResource("MaterialIcons"),
-				Glyph = "\uE88E",
+				Glyph = Icons.Info,
 				Size = 15
 			};
 			allergensGlyph.SetOnAppTheme(FontImageSource.ColorProperty, FindResource("TertiaryTextColorLight"), FindResource("TertiaryTextColorDark"));
